@@ -1,0 +1,50 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using VAnalysisMangement.MyWindow;
+
+namespace VAnalysisMangement
+{
+    /// <summary>
+    /// Synchronization.xaml 的交互逻辑
+    /// </summary>
+    public partial class Synchronization : Window
+    {
+        DBAccess m_db = new DBAccess();
+      
+        public Synchronization()
+        {
+            WindowStartupLocation = WindowStartupLocation.CenterScreen;
+            InitializeComponent();
+            StartDate.Text = DateTime.Today.ToLongDateString();
+            EndDate.Text = DateTime.Today.ToLongDateString();
+
+        }
+
+        private void BtnOK_Click(object sender, RoutedEventArgs e)
+        {
+            // An unpicked date falls back to the current time, not midnight. An empty start with
+            // the end picked as today gives, say, 14:00 > 00:00 and shows the error.
+            var SelectStartDate = StartDate.SelectedDate ?? DateTime.Now;
+            var SelectEndDate = EndDate.SelectedDate ?? DateTime.Now;
+
+            if (SelectStartDate > SelectEndDate)
+            {
+                string strQueryError = (string)FindResource("QueryTimeError");
+                UMessageBox.Show((string)FindResource("Tip"), strQueryError, MessageBoxButton.OK);
+                return;
+            }
+
+
+            // The caller reads a true DialogResult as an accepted range. Closing any other way
+            // returns false from ShowDialog.
+            this.DialogResult = true;
+            Close();
+        }
+
+        private void CloseBtn_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+    }
+}

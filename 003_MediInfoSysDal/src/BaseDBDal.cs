@@ -1,0 +1,62 @@
+using MySql.Data.MySqlClient;
+using System;
+using System.Data;
+using System.Data.Common;
+
+namespace MediInfoSysDal
+{
+    /// <summary>
+    /// 数据库操作的基类
+    /// </summary>
+    public abstract class BaseDBDal
+    {
+        private static readonly string mediInfoSysDBConnect = "server=203.0.113.10;database=sample_db;uid=app_user;pwd=<password>;charset=utf8;SslMode=None;";
+
+        #region
+        public static DbConnection MySQLConnection__Sync = new MySqlConnection(mediInfoSysDBConnect);
+        #endregion
+
+        #region 内部函数
+        /// <summary>
+        /// 创建一个数据库连接对象 异常处理在这里捕捉
+        /// </summary>
+        /// <returns>IDbConnection</returns>
+        public DbConnection CreateConnection()
+        {
+            try
+            {
+                return new MySqlConnection(mediInfoSysDBConnect);
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Logger.WriteError($"BaseDBDal.CreateConnection() Error:", ex);
+                return null;
+            }
+        }
+
+        public void OpenMySqlConn__Sync()
+        {
+            if (MySQLConnection__Sync == null)
+            {
+                MySQLConnection__Sync = new MySqlConnection(mediInfoSysDBConnect);
+            }
+            if (MySQLConnection__Sync.State != ConnectionState.Open)
+            {
+                MySQLConnection__Sync.Open();
+            }
+        }
+
+        public void CloseMySqlConn__Sync()
+        {
+            if (MySQLConnection__Sync == null)
+            {
+                MySQLConnection__Sync = new MySqlConnection(mediInfoSysDBConnect);
+            }
+            if (MySQLConnection__Sync.State == ConnectionState.Open)
+            {
+                MySQLConnection__Sync.Close();
+            }
+        }
+        #endregion
+    }
+}

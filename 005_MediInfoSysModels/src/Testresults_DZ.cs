@@ -1,0 +1,91 @@
+namespace MediInfoSysModels
+{
+    /// <summary>
+    /// 面板结果类型
+    /// </summary>
+    public class Testresults_DZ
+    {
+        /// <summary>
+        /// 结果号
+        /// </summary>
+        public string Resultid { get; set; }
+
+        /// <summary>
+        /// 通道
+        /// </summary>
+        public string tname { get; set; }
+
+        /// <summary>
+        /// 判定值
+        /// </summary>
+        public string result { get; set; }
+
+        /// <summary>
+        /// 单位
+        /// </summary>
+        public string unit { get; set; }
+
+        /// <summary>
+        /// 阈值
+        /// </summary>
+        public string srllimit { get; set; }
+
+        /// <summary>
+        /// 检类型结果
+        /// </summary>
+        public string tresult { get; set; }
+
+        /// <summary>
+        /// 检类型结果
+        /// </summary>
+        public string tresultVal { get; set; }
+
+        /// <summary>
+        /// 时间
+        /// </summary>
+        public string Datetime { get; set; }
+
+        /// <summary>
+        /// 参考值下限
+        /// </summary>
+        public string llimit { get; set; }
+
+        /// <summary>
+        /// 参考值上限
+        /// </summary>
+        public string ulimit { get; set; }
+
+        /// <summary>
+        /// 单位类型；
+        ///1:
+        ///    参考值类型为数字，默认范围>=0，如果参考范围有负数需要做数值列表ValuesList。
+        ///    结果类型为数字，但是不以数字开头的结果（如“<1”）,在OutputRelMessage模块中直接输出。
+        ///    要有参考范围Range标签，Low是参考值下限，high是参考值上限。
+        ///2:
+        ///    上面的描述范围是从0~无穷大，而描述列表类型是指从负无穷大到整数
+        ///    即 “0~2147483647” 相当于“<=2147483647”
+        ///3:
+        ///    数字但是包含小数位
+        ///4:
+        ///    检测值类型为数字，默认范围>0.0，如果参考范围有负数需要做描述判断列表DescList。
+        ///    检测值类型，捕捉到小数位，如果超过检测参数位数，判定为定性结果
+        ///    要有参考范围Range标签，Low是参考值下限，high是参考值上限。
+        ///5:
+        ///    参考值类型为描述，要有描述列表DescList。
+        ///    这一就是描述判断列表类型
+        ///6:
+        ///    其他类型，要币0-6其他类型，
+        /// </summary>
+        public int UnitType { get; set; }
+
+        /// <summary>
+        /// 指令Id
+        /// </summary>
+        public string orderid { get;set; }
+
+        /// <summary>
+        /// 设备ID
+        /// </summary>
+        public string MachineID { get; set; }
+    }
+}
