@@ -10,7 +10,8 @@ namespace MediInfoSysDal
     /// </summary>
     public abstract class BaseDBDal
     {
-        private static readonly string mediInfoSysDBConnect = "server=203.0.113.10;database=sample_db;uid=app_user;pwd=<password>;charset=utf8;SslMode=None;";
+        // 环境变量 VANALYSIS_MYSQL 给出连接字符串时用它（指向本机的数据库）
+        private static string mediInfoSysDBConnect => Environment.GetEnvironmentVariable("VANALYSIS_MYSQL") ?? "server=203.0.113.10;database=sample_db;uid=app_user;pwd=<password>;charset=utf8;SslMode=None;";
 
         #region
         public static DbConnection MySQLConnection__Sync = new MySqlConnection(mediInfoSysDBConnect);
