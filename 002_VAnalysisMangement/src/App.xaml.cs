@@ -35,6 +35,8 @@ namespace VAnalysisMangement
         /// <param name="e">包含事件数据的 StartupEventArgs.</param>
         protected override void OnStartup(StartupEventArgs e)
         {
+            //加载程序目录下的日志配置
+            log4net.Config.XmlConfigurator.Configure(new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config")));
             base.OnStartup(e);
             m_bRestartFlag = false;
             // Handlers are attached before the patches run so that a failure during startup is
@@ -156,14 +158,14 @@ namespace VAnalysisMangement
                 string str = GetElementValue(STR_DBPATCH_FILE_PATH, "Patch1.4.18");
                 if (str == string.Empty)
                 {
-                    if (MediInfoSysDal.DBAccess.UpdateSoftData_1_4_18())
+                    if (DBAccess.UpdateSoftData_1_4_18())
                     {
                         CreateChildItem("Patch1.4.18", "true");
                     }
                 }
                 else if (str.Equals("false"))
                 {
-                    if (MediInfoSysDal.DBAccess.UpdateSoftData_1_4_18())
+                    if (DBAccess.UpdateSoftData_1_4_18())
                     {
                         UpdateItemValue("/DBPatch/Patch1.4.18", "true");
                     }    
@@ -190,14 +192,14 @@ namespace VAnalysisMangement
                 string str = GetElementValue(STR_DBPATCH_FILE_PATH, "Patch1.4.24");
                 if (str == string.Empty)
                 {
-                    if (MediInfoSysDal.DBAccess.UpdateSoftData_1_4_24())
+                    if (DBAccess.UpdateSoftData_1_4_24())
                     {
                         CreateChildItem("Patch1.4.24", "true");
                     }
                 }
                 else if (str.Equals("false"))
                 {
-                    if (MediInfoSysDal.DBAccess.UpdateSoftData_1_4_24())
+                    if (DBAccess.UpdateSoftData_1_4_24())
                     {
                         UpdateItemValue("/DBPatch/Patch1.4.24", "true");
                     }
@@ -224,14 +226,14 @@ namespace VAnalysisMangement
                 string str = GetElementValue(STR_DBPATCH_FILE_PATH, "Patch1.4.36_1");
                 if (str == string.Empty)
                 {
-                    if (MediInfoSysDal.DBAccess.UpdateSoftData_1_4_36_1())
+                    if (DBAccess.UpdateSoftData_1_4_36_1())
                     {
                         CreateChildItem("Patch1.4.36_1", "true");
                     }
                 }
                 else if (str.Equals("false"))
                 {
-                    if (MediInfoSysDal.DBAccess.UpdateSoftData_1_4_36_1())
+                    if (DBAccess.UpdateSoftData_1_4_36_1())
                     {
                         UpdateItemValue("/DBPatch/Patch1.4.36_1", "true");
                     }
@@ -260,14 +262,14 @@ namespace VAnalysisMangement
                 {
                     // Both upgrades must succeed before the patch is recorded. The &&
                     // short-circuits, so 1.4.38_3 is not attempted when 1.4.38_1 fails.
-                    if (MediInfoSysDal.DBAccess.UpdateSoftData_1_4_38_1() && MediInfoSysDal.DBAccess.UpdateSoftData_1_4_38_3())
+                    if (DBAccess.UpdateSoftData_1_4_38_1() && DBAccess.UpdateSoftData_1_4_38_3())
                     {
                         CreateChildItem("Patch1.4.38_1", "true");
                     }
                 }
                 else if (str.Equals("false"))
                 {                    
-                    if (MediInfoSysDal.DBAccess.UpdateSoftData_1_4_38_1() && MediInfoSysDal.DBAccess.UpdateSoftData_1_4_38_3())
+                    if (DBAccess.UpdateSoftData_1_4_38_1() && DBAccess.UpdateSoftData_1_4_38_3())
                     {
                         UpdateItemValue("/DBPatch/Patch1.4.38_1", "true");
                     }
@@ -380,14 +382,14 @@ namespace VAnalysisMangement
                 string str = GetElementValue(STR_DBPATCH_FILE_PATH, "Patch1.4.39_1");
                 if (str == string.Empty)
                 {
-                    if (MediInfoSysDal.DBAccess.UpdateSoftData_1_4_39_1())
+                    if (DBAccess.UpdateSoftData_1_4_39_1())
                     {
                         CreateChildItem("Patch1.4.39_1", "true");
                     }
                 }
                 else if (str.Equals("false"))
                 {
-                    if (MediInfoSysDal.DBAccess.UpdateSoftData_1_4_39_1())
+                    if (DBAccess.UpdateSoftData_1_4_39_1())
                     {
                         UpdateItemValue("/DBPatch/Patch1.4.39_1", "true");
                     }
@@ -414,14 +416,14 @@ namespace VAnalysisMangement
                 string str = GetElementValue(STR_DBPATCH_FILE_PATH, "Patch1.4.40_1");
                 if (str == string.Empty)
                 {
-                    if (MediInfoSysDal.DBAccess.UpdateSoftData_1_4_38_3())
+                    if (DBAccess.UpdateSoftData_1_4_38_3())
                     {
                         CreateChildItem("Patch1.4.40_1", "true");
                     }
                 }
                 else if (str.Equals("false"))
                 {
-                    if (MediInfoSysDal.DBAccess.UpdateSoftData_1_4_38_3())
+                    if (DBAccess.UpdateSoftData_1_4_38_3())
                     {
                         UpdateItemValue("/DBPatch/Patch1.4.40_1", "true");
                     }

@@ -365,7 +365,7 @@ namespace VAnalysisMangement
             if (Language == 1)
             {
 
-                if (PageType == ResultPrintPaperType.TypeA5 || PageType == ResultPrintPaperType.TypeA5_V)
+                if (PageType == ResultPrintPaperType.TypeA5_H || PageType == ResultPrintPaperType.TypeA5_V)
                 {
                     cellCVal = new TableCell(new Paragraph(new Run("                     Low                                 Normal                                High")));
                 }
@@ -380,7 +380,7 @@ namespace VAnalysisMangement
             }
             else
             {
-                if (PageType == ResultPrintPaperType.TypeA5 || PageType == ResultPrintPaperType.TypeA5_V)
+                if (PageType == ResultPrintPaperType.TypeA5_H || PageType == ResultPrintPaperType.TypeA5_V)
                 {
                     cellCVal = new TableCell(new Paragraph(new Run("        低               正常               高")));
                 }
