@@ -547,7 +547,10 @@ namespace VAnalysisMangement
                         }
                         InsertSql2 = InsertSql2 + InsertSql1;
                         InsertSql2 = InsertSql2.TrimEnd(new char[] { ',' }) + ";";
-                        lsItems.Add(InsertSql2);
+                        if (InsertSql1 != string.Empty)
+                        {
+                            lsItems.Add(InsertSql2);
+                        }
                         SqlData.CreateInstance().ExecuteNonQuery_List(lsItems);
                     }
                 }
@@ -814,7 +817,7 @@ namespace VAnalysisMangement
                         else
                         {
                             xJson_obx.tname = strPropertyName.Replace("α", "α-");
-                            xJson_obx.tname = strPropertyName.Replace("_", "/");
+                            xJson_obx.tname = xJson_obx.tname.Replace("_", "/");
                         }
                         xJson_obx.result = strResultList[1];
                         double dResult;
@@ -2976,7 +2979,7 @@ namespace VAnalysisMangement
                 {
                     strSql = "select CheckDateTime,MachineId from  t_checkresult where CheckDateTime >= " +
                              strStartTime + " and CheckDateTime <= " +
-                             strEndTime + " and MachineId = " + strDeviceID;
+                             strEndTime + " and MachineId = '" + strDeviceID.ToUpper().Replace("D", "") + "'";
                 }
                 SQLiteDataReader rdm = SqlData.CreateInstance().ExecuteQuery(strSql);
 

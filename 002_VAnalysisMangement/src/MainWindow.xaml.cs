@@ -1383,7 +1383,7 @@ namespace VAnalysisMangement
         qos_local_p = QoS.AtMostOnce;
         qos_local_s = QoS.AtMostOnce;
         string strDateTime = string.Format("{0:yyyyMMddHHmmss}", DateTime.Now);
-        string sHostName = "203.0.113.10";		    //MQTT服务器
+        string sHostName = Environment.GetEnvironmentVariable("VANALYSIS_MQTT_HOST") ?? "203.0.113.10";		    //MQTT服务器，环境变量可指向本机
         string port = "1883";
         string cid = RalviVex.SysStaticObject.UseDevId + strDateTime;	//客户端ID
         string user = "";				                          //访问MQTT服务器的用户名
@@ -1460,7 +1460,7 @@ namespace VAnalysisMangement
           strUser = "AnimalCDMS_Client";
           strPwd = "YOUR_MQTT_PASSWORD"; 
         }
-        string sHostName = "203.0.113.10";		    //MQTT服务器
+        string sHostName = Environment.GetEnvironmentVariable("VANALYSIS_MQTT_HOST") ?? "203.0.113.10";		    //MQTT服务器，环境变量可指向本机
         string port = "9884";
         string newClientID = strClientId + "." + RalviVex.SysStaticObject.UseDevId + "." +
                                  curversion +  "." + strDateTime;
@@ -3104,7 +3104,10 @@ namespace VAnalysisMangement
               testRes.orderid + ",'" + testRes.MachineID + "')" + ",";
           }
           str2 = (str2 + strValue).TrimEnd(',') + ";";
-          allinfo.Add(str2);
+          if (tempDzList2.Count > 0)
+          {
+            allinfo.Add(str2);
+          }
         }
         _panelChkResultDal.CloseMySqlConn__Sync();
         m_db.InsertCheckItemResult_DZ(allinfo);
