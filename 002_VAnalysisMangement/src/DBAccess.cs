@@ -267,7 +267,7 @@ namespace VAnalysisMangement
         {
             try
             {
-                string strSql = "update t_HospitalSetting set HospitalName='" + hospitalSetting.HospitalName + "',HospitalAddress='" + hospitalSetting.HospitalAddress + "',HospitalTelephone='" + hospitalSetting.HospitalTelephone + "',HospitalNameLogoFIlePath='" + hospitalSetting.HospitalNameLogoFIlePath + "';";
+                string strSql = "update t_HospitalSetting set HospitalName='" + SqlText(hospitalSetting.HospitalName) + "',HospitalAddress='" + SqlText(hospitalSetting.HospitalAddress) + "',HospitalTelephone='" + SqlText(hospitalSetting.HospitalTelephone) + "',HospitalNameLogoFIlePath='" + SqlText(hospitalSetting.HospitalNameLogoFIlePath) + "';";
                 SqlData.CreateInstance().ExecuteNonQuery(strSql);
             }
             catch (Exception ex)
@@ -356,12 +356,12 @@ namespace VAnalysisMangement
                     if (Language == 1)
                     {
                         strSql = "insert into t_Sys_Information_En(Type,ItemName,ProjectDesc) " +
-                           " values(" + nType.ToString() + ",'" + Item + "','" + ProjectDesc + "');";
+                           " values(" + nType.ToString() + ",'" + SqlText(Item) + "','" + ProjectDesc + "');";
                     }
                     else
                     {
                         strSql = "insert into t_Sys_Information(Type,ItemName,ProjectDesc) " +
-                           " values(" + nType.ToString() + ",'" + Item + "','" + ProjectDesc + "');";
+                           " values(" + nType.ToString() + ",'" + SqlText(Item) + "','" + ProjectDesc + "');";
                     }
 
                     SqlData.CreateInstance().ExecuteNonQuery(strSql);

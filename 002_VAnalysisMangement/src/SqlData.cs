@@ -75,9 +75,19 @@ namespace VAnalysisMangement
                 // A null name falls back to the local database file.
                 dbName = dbName == null ? LocalDbName : dbName;
                 string dbFile = Path.Combine(DbPath, dbName);
+                string sqlFile = Path.ChangeExtension(dbFile, ".sql");
 
-                //创建连接
-                return new SQLiteConnection("DataSource = " + dbFile);
+                //创建连接；库文件不存在时按旁边同名的 .sql 文本建库
+                SQLiteConnection conn = new SQLiteConnection("DataSource = " + dbFile);
+                if (!File.Exists(dbFile) && File.Exists(sqlFile))
+                {
+                    conn.Open();
+                    using (SQLiteCommand cmd = new SQLiteCommand(File.ReadAllText(sqlFile), conn))
+                    {
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                return conn;
             }
             catch (Exception ex)
             {

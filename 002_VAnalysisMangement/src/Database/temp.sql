@@ -47,7 +47,7 @@ INSERT INTO items VALUES
  ('LAC', '乳酸', 'mmol/L', 'mg/dL', 9.01, 0.5, 2.5, 0.3, 15, '升高见于组织灌注不足、休克和剧烈运动。', 'High in poor tissue perfusion, shock and hard exercise.'),
  ('FRU', '果糖胺', 'umol/L', 'umol/L', 1, 177, 314, 50, 1000, '反映近两三周的平均血糖，升高见于糖尿病控制不佳。', 'Shows the mean glucose of the last two to three weeks; high in poorly controlled diabetes.'),
  ('TBA', '总胆汁酸', 'umol/L', 'umol/L', 1, 0, 10, 1, 180, '升高提示肝功能不全或门静脉短路。', 'High in liver insufficiency or portosystemic shunt.'),
- ('αHBDH', 'α-羟丁酸脱氢酶', 'U/L', 'U/L', 1, 72, 182, 20, 1500, '升高见于心肌损伤和溶血。', 'High in heart muscle injury and hemolysis.'),
+ ('α-HBDH', 'α-羟丁酸脱氢酶', 'U/L', 'U/L', 1, 72, 182, 20, 1500, '升高见于心肌损伤和溶血。', 'High in heart muscle injury and hemolysis.'),
  ('CRP', 'C反应蛋白', 'mg/L', 'mg/L', 1, 0, 10, 5, 200, '急性期蛋白，升高提示炎症、感染或组织损伤。', 'Acute phase protein; high in inflammation, infection or tissue injury.'),
  ('SAA', '血清淀粉样蛋白A', 'mg/L', 'mg/L', 1, 0, 5, 5, 225, '急性期蛋白，升高提示炎症或感染。', 'Acute phase protein; high in inflammation or infection.'),
  ('AG', '阴离子间隙', 'mmol/L', 'mmol/L', 1, 12, 25, 0, 60, '升高见于乳酸酸中毒、酮症酸中毒、尿毒症和中毒。', 'High in lactic acidosis, ketoacidosis, uremia and poisoning.'),
@@ -77,6 +77,12 @@ CREATE TEMP VIEW rows AS
 INSERT INTO t_Project SELECT name, chinese, lo, up, unit, cn, sex, ut, age, sel, g2en, llo, lup FROM rows;
 INSERT INTO t_Project_En SELECT name, '', lo, up, unit, en, sex, ut, age, sel, g2en, llo, lup FROM rows;
 INSERT INTO t_ProjectClinical SELECT name, cl_ch, cl_en FROM items;
+
+-- 山羊的 LDH、CHE 同补丁 1.4.39_1(首次启动时 1.4.40_1 在它之后再拷一次本库)
+UPDATE t_Project SET llimit='200',ulimit='600',llimitLine='200',ulimitLine='600' WHERE species='山羊' AND ProjectName='LDH';
+UPDATE t_Project SET llimit='100',ulimit='800',llimitLine='100',ulimitLine='800' WHERE species='山羊' AND ProjectName='CHE';
+UPDATE t_Project_En SET llimit='200',ulimit='600',llimitLine='200',ulimitLine='600' WHERE species='Goat' AND ProjectName='LDH';
+UPDATE t_Project_En SET llimit='100',ulimit='800',llimitLine='100',ulimitLine='800' WHERE species='Goat' AND ProjectName='CHE';
 
 DROP VIEW rows;
 DROP TABLE items;
