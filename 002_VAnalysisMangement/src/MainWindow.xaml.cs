@@ -61,7 +61,11 @@ namespace VAnalysisMangement
     public MqttLib.QoS qos_local_s = QoS.AtMostOnce;
 
     public HospitalSetting SysHospitalSetting = new HospitalSetting();
-    private int Language;//0  代表是中文，1  代表是英文
+    private int language;//0  代表是中文，1  代表是英文
+    /// <summary>
+    /// 界面语言，同时设给存储性别与错误码文字的 DBAccess 和解析 HL7 的 hl7
+    /// </summary>
+    private int Language { get { return language; } set { language = value; DBAccess.Lang = value; hl7.m_Language = value; } }
     private const string CUSTOMER_CODE = "CP";//固定代码
     private int m_AgeUnit = 0;//年龄单位
     public struct StartEndDateTime
