@@ -156,11 +156,12 @@ namespace VAnalysisMangement
                             //识别设备型号
                             string eq1 = "Vet B60";
                             string eq2 = "DX-C30Vet";
-                            // Any other equipment name ends the call here, so no record is
-                            // produced from this frame.
+                            // Any other equipment name skips this frame: no record is produced
+                            // from it, and the next frame is still handled.
                             if (rcd.msh.equipment != HL7_EQUIPMENT && rcd.msh.equipment != eq1 && rcd.msh.equipment != eq2)
                             {
-                                return;
+                                rcd = null;
+                                break;
                             }
                         }
                         else if (element == HL7_PID)
@@ -194,6 +195,8 @@ namespace VAnalysisMangement
                             break;
                         }
                     }
+                    if (rcd == null)
+                        continue;
                     //修改在并发量很大的情况下，可能数据会重复
                     bool isrecord = false;
                     // A record counts as already received when any stored record has the same OBR
