@@ -3,5 +3,7 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 bash scripts/mariadb-up.sh
+# 串口测试用 socat 造一对伪终端代替分析仪
+command -v socat >/dev/null || { apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq socat >/dev/null; }
 dotnet build VAnalysisMangement.sln
 dotnet test tests/VAnalysisMangement.Tests/VAnalysisMangement.Tests.csproj --no-build
