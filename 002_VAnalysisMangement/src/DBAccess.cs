@@ -2108,11 +2108,11 @@ namespace VAnalysisMangement
             }
         }
 
-        public void DelProjectItem_DZ(string Element1, string Element2)
+        public void DelProjectItem_DZ(string Element1, string Element2, string tableName = "t_Project")
         {
             try
             {
-                string strSql = "delete from t_Project where species = '" + Element1 + "' and ProjectName = '" + Element2
+                string strSql = "delete from " + tableName + " where species = '" + Element1 + "' and ProjectName = '" + Element2
                     + "'";
                 SqlData.CreateInstance().ExecuteNonQuery(strSql);
             }
@@ -2269,13 +2269,13 @@ namespace VAnalysisMangement
         {
             try
             {
-                string strSql = "delete from " + tableName + " where ProjectName = '" + strItemBox.ToString() + "'";
-                SqlData.CreateInstance().ExecuteNonQuery(strSql);
-                strSql = "insert into " + tableName + "(ProjectName,ChineseName,G2En) values('" +
-                         strItemBox + "','" +
-                         strChineseName + "','" +
-                         strRatioBox + "');";
-                SqlData.CreateInstance().ExecuteNonQuery(strSql);
+                //只改该项目各行的中文名与换算比例(参考值保留)，临床意义按当前语言存入 t_ProjectClinical
+                string strClinicalCol = tableName == "t_Project_En" ? "Clinical_en" : "Clinical_ch";
+                string strSql = "update " + tableName + " set ChineseName=@ChineseName,G2En=@G2En where ProjectName=@ProjectName;" +
+                    "insert or ignore into t_ProjectClinical(ProjectName,Clinical_ch,Clinical_en) values(@ProjectName,'','');" +
+                    "update t_ProjectClinical set " + strClinicalCol + "=@Clinical where ProjectName=@ProjectName;";
+                SqlData.CreateInstance().ExecuteNonQuery(strSql, 0, new Dictionary<string, object> {
+                    { "@ProjectName", strItemBox }, { "@ChineseName", strChineseName }, { "@G2En", strRatioBox }, { "@Clinical", strClinical } });
             }
             catch (Exception ex)
             {

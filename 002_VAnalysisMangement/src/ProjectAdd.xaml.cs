@@ -45,9 +45,11 @@ namespace VAnalysisMangement
                 {
                     if (tmpData[0].Count > 0)
                     {
+                        // 行为 序号,ProjectName,ChineseName,unit,G2En；临床意义按语言取自 t_ProjectClinical
                         ChineseBox.Text = tmpData[0][2];
-                        ClinicalBox.Text = tmpData[0][4];
-                        RatioBox.Text = tmpData[0][5];
+                        m_db.GetClinicalMap(m_Language).TryGetValue(ItemBox.Text, out string strClinical);
+                        ClinicalBox.Text = strClinical;
+                        RatioBox.Text = tmpData[0][4];
                     }
                 }
             }

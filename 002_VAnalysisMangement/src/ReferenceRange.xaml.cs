@@ -412,7 +412,7 @@ namespace VAnalysisMangement
                 {
                     return;
                 }
-                m_db.DelProjectItem_DZ(m_CurLevel.Speices, m_CurLevel.mName);
+                m_db.DelProjectItem_DZ(m_CurLevel.Speices, m_CurLevel.mName, m_Language == 1 ? "t_Project_En" : "t_Project");
                 // Setting index 0 fires a reload only if the index actually changes. The explicit
                 // reload below covers the case where it was already 0.
                 listboxSpecies.SelectedIndex = 0;//触发刷新

@@ -132,7 +132,7 @@ namespace VAnalysisMangement
         }
 
         ////默认操作本地数据库
-        public void ExecuteNonQuery(string sql, int code = 0)
+        public void ExecuteNonQuery(string sql, int code = 0, Dictionary<string, object> args = null)
         {
             try
             {
@@ -157,6 +157,14 @@ namespace VAnalysisMangement
                         using (SQLiteCommand cmd = connection.CreateCommand())
                         {
                             cmd.CommandText = sql;
+                            //带参数的语句按名绑定值（如 @ProjectName）
+                            if (args != null)
+                            {
+                                foreach (KeyValuePair<string, object> arg in args)
+                                {
+                                    cmd.Parameters.AddWithValue(arg.Key, arg.Value);
+                                }
+                            }
 
                             //执行sql语句
                             cmd.ExecuteNonQuery();                     
