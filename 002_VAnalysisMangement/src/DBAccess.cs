@@ -1529,15 +1529,15 @@ namespace VAnalysisMangement
                 string strSql = "SELECT CheckDateTime,PanelId,Panellot,PanelIndex,CheckDateTime,Species,DescID,Name,MasterName,Sex,Age,SampleType,Submitter,SubmitterTime,Operator,Reviewer,Diagnosis,Remark,MachineId,Errcode FROM t_CheckResult ";
                 if (TimeEnd == null)
                 {
-                    strSql += "where CheckDateTime like '" + TimeStart + "%';";
+                    strSql += "where CheckDateTime like '" + TimeStart + "%'";
                 }
                 else
                 {
                     strSql += "where CheckDateTime>'" + TimeStart + "' and CheckDateTime<'" + TimeEnd + "'" + condition;
                 }
-                if(SysStaticObject.UseDevId != "admin")
+                if(SysStaticObject.UseDevId != "admin" && SysStaticObject.UseDevId != "Line")
                 {
-                    condition += " and MachineId='" + SysStaticObject.UseDevId.Substring(1) + "'";
+                    strSql += " and MachineId='" + SysStaticObject.UseDevId.Substring(1) + "'";
                 }
                 strSql += " order by CheckDateTime Desc";
                 SQLiteDataReader reader = SqlData.CreateInstance().ExecuteQuery(strSql);

@@ -116,7 +116,8 @@ namespace VAnalysisMangement
 
                     // Item and result filters go through a subquery that matches CheckDateTime
                     // against resultid in t_CheckItems. The clause resultid like '%' lets every
-                    // following filter start with " and ". Both result bounds are strict.
+                    // following filter start with " and ". Both result bounds are strict and numeric
+                    // (the stored result is text, so it is cast to a number; "---" counts as 0).
                     if (ObjName.SelectedIndex > 0 || ResultStart.Text.Length > 0 || RusultEnd.Text.Length > 0)
                     {
                         Condition += " and CheckDateTime in (select distinct resultid from t_CheckItems where resultid like '%'";
@@ -127,13 +128,13 @@ namespace VAnalysisMangement
                         }
                         if (ResultStart.Text.Length > 0)
                         {
-                            Condition += " and result>'" + EscapeSql(ResultStart.Text) + "'";
+                            Condition += " and cast(result as real)>'" + EscapeSql(ResultStart.Text) + "'";
                         }
                         if (RusultEnd.Text.Length > 0)
                         {
-                            Condition += " and result<'" + EscapeSql(RusultEnd.Text) + "'";
+                            Condition += " and cast(result as real)<'" + EscapeSql(RusultEnd.Text) + "'";
                         }
-                        Condition += ");";
+                        Condition += ")";
                     }
                     var json = m_db.FindRecord(startTime, endTime, Condition);
 
