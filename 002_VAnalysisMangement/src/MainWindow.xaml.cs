@@ -67,6 +67,10 @@ namespace VAnalysisMangement
     /// </summary>
     private int Language { get { return language; } set { language = value; DBAccess.Lang = value; hl7.m_Language = value; } }
     private const string CUSTOMER_CODE = "CP";//固定代码
+    /// <summary>
+    /// 两个 MQTT 服务器的地址，环境变量 VANALYSIS_MQTT_HOST 可指向本机
+    /// </summary>
+    private static readonly string MqttHostName = Environment.GetEnvironmentVariable("VANALYSIS_MQTT_HOST") ?? "203.0.113.10";
     private int m_AgeUnit = 0;//年龄单位
     public struct StartEndDateTime
     {
@@ -1387,7 +1391,7 @@ namespace VAnalysisMangement
         qos_local_p = QoS.AtMostOnce;
         qos_local_s = QoS.AtMostOnce;
         string strDateTime = string.Format("{0:yyyyMMddHHmmss}", DateTime.Now);
-        string sHostName = Environment.GetEnvironmentVariable("VANALYSIS_MQTT_HOST") ?? "203.0.113.10";		    //MQTT服务器，环境变量可指向本机
+        string sHostName = MqttHostName;		    //MQTT服务器
         string port = "1883";
         string cid = RalviVex.SysStaticObject.UseDevId + strDateTime;	//客户端ID
         string user = "";				                          //访问MQTT服务器的用户名
@@ -1464,7 +1468,7 @@ namespace VAnalysisMangement
           strUser = "AnimalCDMS_Client";
           strPwd = "YOUR_MQTT_PASSWORD"; 
         }
-        string sHostName = Environment.GetEnvironmentVariable("VANALYSIS_MQTT_HOST") ?? "203.0.113.10";		    //MQTT服务器，环境变量可指向本机
+        string sHostName = MqttHostName;		    //MQTT服务器
         string port = "9884";
         string newClientID = strClientId + "." + RalviVex.SysStaticObject.UseDevId + "." +
                                  curversion +  "." + strDateTime;
