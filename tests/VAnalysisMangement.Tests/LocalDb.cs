@@ -43,5 +43,11 @@ namespace VAnalysisMangement.Tests
                 };
             }
         }
+
+        /// <summary>清空本地的检测记录与项目</summary>
+        public static void ClearRecords()
+        {
+            SqlData.CreateInstance().ExecuteNonQuery("delete from t_CheckResult; delete from t_CheckItems;");
+        }
     }
 }

@@ -29,7 +29,7 @@ namespace VAnalysisMangement.Tests
         {
             LocalDb.Ensure();
             MySqlDb.Clear("t_checkresult", "t_checkitems");
-            SqlData.CreateInstance().ExecuteNonQuery("delete from t_CheckResult; delete from t_CheckItems;");
+            LocalDb.ClearRecords();
             SysStaticObject.UseDevId = "admin";
             var db = new DBAccess();
 
@@ -56,7 +56,7 @@ namespace VAnalysisMangement.Tests
         {
             LocalDb.Ensure();
             MySqlDb.Clear("t_checkresult", "t_checkitems");
-            SqlData.CreateInstance().ExecuteNonQuery("delete from t_CheckResult; delete from t_CheckItems;");
+            LocalDb.ClearRecords();
             SysStaticObject.UseDevId = "D1001";
             var remote = new PanelChkResultDal();
             foreach (string t in new[] { "20260105080000", "20260105090000", "20260105100000" })

@@ -43,11 +43,6 @@ namespace VAnalysisMangement.Tests
             return r;
         }
 
-        static void ClearRecords()
-        {
-            SqlData.CreateInstance().ExecuteNonQuery("delete from t_CheckResult; delete from t_CheckItems;");
-        }
-
         [Fact]
         public void ItemSettingsShowAndSaveChineseNameClinicalTextAndRatioAndKeepTheRanges()
         {
@@ -94,7 +89,7 @@ namespace VAnalysisMangement.Tests
         [Fact]
         public void CaseInformationIsSavedAndReadBack()
         {
-            ClearRecords();
+            LocalDb.ClearRecords();
             SysStaticObject.UseDevId = "admin";
             db.NewRecord(Record("20260201093000", "Lucky", "雄性", "1001", "GLU", "5.2", "mmol/L", "ALT", "42", "U/L"), null);
             var rec = Assert.Single(db.FindRecord("20260201093000", null, null));
@@ -124,7 +119,7 @@ namespace VAnalysisMangement.Tests
         [Fact]
         public void QueryByNameSexItemAndResultRangeFindsOnlyTheMatchingRecordsOfTheUsersDevice()
         {
-            ClearRecords();
+            LocalDb.ClearRecords();
             foreach (var r in new[]
             {
                 Record("20260301100000", "Lucky", "雄性", "1001", "ALB", "12.5", "g/L"),

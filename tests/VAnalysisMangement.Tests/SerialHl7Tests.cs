@@ -43,7 +43,7 @@ namespace VAnalysisMangement.Tests
         static (HL7msg hl7, DBAccess db) Join()
         {
             LocalDb.Ensure();
-            SqlData.CreateInstance().ExecuteNonQuery("delete from t_CheckResult; delete from t_CheckItems;");
+            LocalDb.ClearRecords();
             SysStaticObject.UseDevId = "Line";
             var hl7 = new HL7msg();
             var db = new DBAccess();
