@@ -737,15 +737,15 @@ namespace VAnalysisMangement
                 xJson.pid.birthym = string.Format("{0:yyyyMMddHHmmss}", tt.AddDays(-1 * dAge));
                 if (Lang == 1)
                 {
-                    if (PanelInfo.patientinfo.sex == "雄性")
+                    if (PanelInfo.patientinfo.sex == "male")
                     {
                         xJson.pid.sex = "Male";
                     }
-                    else if (PanelInfo.patientinfo.sex == "雌性")
+                    else if (PanelInfo.patientinfo.sex == "female")
                     {
                         xJson.pid.sex = "Female";
                     }
-                    else if (PanelInfo.patientinfo.sex == "中性")
+                    else if (PanelInfo.patientinfo.sex == "neuter")
                     {
                         xJson.pid.sex = "Neuter";
                     }

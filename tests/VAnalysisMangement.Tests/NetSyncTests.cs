@@ -49,6 +49,20 @@ namespace VAnalysisMangement.Tests
             Assert.Equal("1001", rec.msh.machineid);
             Assert.Equal(4, rec.obxs.Count);
             Assert.Equal("H", rec.obxs.Single(o => o.tname == "α-HBDH").tresult);
+
+            // 英文界面：设备送 female，MySQL 存为 Female，同步到本地后读回
+            DBAccess.Lang = 1;
+            try
+            {
+                string female = Payload.Replace("1767263400", "1767263460").Replace("\"sex\":\"male\"", "\"sex\":\"female\"");
+                Assert.True(db.NetMySql_NewRecord(Parse(female), "添加新纪录"));
+                Assert.True(db.NetMySql_SyncChkTime("20260101103100", "20260101103100", "1001"));
+            }
+            finally
+            {
+                DBAccess.Lang = 0;
+            }
+            Assert.Equal("Female", Assert.Single(db.FindRecord("20260101103100", null, null)).pid.sex);
         }
 
         [Fact]
