@@ -43,4 +43,6 @@ GRANT ALL PRIVILEGES ON \`$DB\`.* TO '$DBUSER'@'127.0.0.1';
 FLUSH PRIVILEGES;
 SQL
 mariadb "$DB" < 003_MediInfoSysDal/src/mysql_schema.sql
+# 较早建好的库：补上 testresults.orderid
+mariadb "$DB" -e 'ALTER TABLE testresults ADD COLUMN IF NOT EXISTS `orderid` INT AS (`idorder`) VIRTUAL'
 echo "MariaDB ready: server=127.0.0.1;database=$DB;uid=$DBUSER"

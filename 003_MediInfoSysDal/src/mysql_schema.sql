@@ -61,7 +61,9 @@ CREATE TABLE IF NOT EXISTS `testresults` (
   `datetime` DATETIME NULL,
   `llimit` VARCHAR(64) NOT NULL DEFAULT '',
   `ulimit` VARCHAR(64) NOT NULL DEFAULT '',
-  `idorder` INT NOT NULL DEFAULT 0
+  `idorder` INT NOT NULL DEFAULT 0,
+  -- TestresultsDal 写入 idorder，select * 按成员名 orderid 读回
+  `orderid` INT AS (`idorder`) VIRTUAL
 ) DEFAULT CHARSET=utf8mb4;
 
 -- 用户检测记录（CheckResultsDal.GetChkResultByIDCard）

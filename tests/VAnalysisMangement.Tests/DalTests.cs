@@ -81,6 +81,7 @@ namespace VAnalysisMangement.Tests
             Assert.Single(dal.GetFindTestresults("select * from testresults where tname='GLU'"));
 
             var glu = dal.GetTestresultsBytName("其他").Single(r => r.tname == "GLU");
+            Assert.Equal(5, glu.orderid);
             glu.result = "9.9";
             Assert.True(dal.UpdateTestresults(glu, "", glu.chkdatetime));
             Assert.Equal("9.9", dal.GetFindTestresults("select * from testresults where tname='GLU'").Single().result);
