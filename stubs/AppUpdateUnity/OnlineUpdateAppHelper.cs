@@ -13,6 +13,7 @@
 // 没有设置、没有文件夹或没有更新的版本都表示"无更新"。
 // 返回值：CheckAPPNewVersion 3 有新版本 / 4 没有 / 5 无法检查；CheckUpdateExeVersion 6 / 7 / 8；
 // CheckMainExeVersion 9 / 10 / 11；其余步骤 0 成功，失败时依次为 11~16（每一步一个错误码）。
+// 解压升级说明成功后（只升级升级程序时的最后一步），把服务器的 AppVersion 和 UpdateExeVersion 记为本地版本。
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -144,7 +145,13 @@ namespace AppUpdateUnity
 
         public int UnZipUpdateInfoFile(string strDir)
         {
-            return UnZip(UpdateInfoZipFile, strDir) ? 0 : 16;
+            if (!UnZip(UpdateInfoZipFile, strDir))
+            {
+                return 16;
+            }
+            UpdateCurrentAppVersion();
+            UpdateCurrentUpdateExeVersion();
+            return 0;
         }
 
         public void DeleteNetVersionXMlFile()
