@@ -65,7 +65,16 @@ namespace VAnalysisMangement
     /// <summary>
     /// 界面语言，同时设给存储性别与错误码文字的 DBAccess 和解析 HL7 的 hl7
     /// </summary>
-    private int Language { get { return language; } set { language = value; DBAccess.Lang = value; hl7.m_Language = value; } }
+    private int Language
+    {
+      get { return language; }
+      set
+      {
+        language = value;
+        DBAccess.Lang = value;
+        hl7.m_Language = value;
+      }
+    }
     private const string CUSTOMER_CODE = "CP";//固定代码
     /// <summary>
     /// 两个 MQTT 服务器的地址，环境变量 VANALYSIS_MQTT_HOST 可指向本机

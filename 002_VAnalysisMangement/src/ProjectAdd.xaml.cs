@@ -10,8 +10,9 @@ namespace VAnalysisMangement
         DBAccess m_db = new DBAccess();
         public string m_PetType = string.Empty;
         /// <summary>
-        /// Fills the boxes from the row whose ProjectName equals ItemType. Language 1 reads
-        /// t_Project_En; any other value reads t_Project. Specials is only kept in m_PetType.
+        /// Fills the Chinese name and ratio boxes from the row whose ProjectName equals ItemType.
+        /// Language 1 reads t_Project_En; any other value reads t_Project. The clinical text comes
+        /// from t_ProjectClinical for the same language. Specials is only kept in m_PetType.
         /// </summary>
         public ProjectAdd(int Language, String Specials, String ItemType)
         {

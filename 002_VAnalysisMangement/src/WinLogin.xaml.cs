@@ -104,7 +104,10 @@ namespace VAnalysisMangement
         //输入或切换用户后的密码交给视图模型
         private void PwdLogin_PasswordChanged(object sender, RoutedEventArgs e)
         {
-            if (DataContext is WinLoginViewModel wLogin) wLogin.UserPwd = PwdLogin.Password;
+            if (DataContext is WinLoginViewModel wLogin)
+            {
+                wLogin.UserPwd = PwdLogin.Password;
+            }
         }
 
         private void UserCheck_Checked(object sender, RoutedEventArgs e)
