@@ -36,7 +36,6 @@ namespace RalviVex
                 // Set before the instance is created, so the window's constructor sees the new ID;
                 // it stays set even if creation fails.
                 UseDevId = strUseDevID;
-                Window window = new Window();
                 // An unknown type name or an unset MainViewAssembly throws and is logged; a type
                 // that is not a Window yields null.
                 return Activator.CreateInstance(MainViewAssembly.GetType(fullName)) as Window;
