@@ -166,7 +166,7 @@ namespace MediInfoSysDal
             try
             {
                 string sqlUpdate = @" update testresults set chkdatetime=@chkdatetime,tname=@tname,chinesename=@chinesename,result=@result,unit=@unit,srllimit=@srllimit,tresult=@tresult,tresultVal=@tresultVal,datetime=@datetime,llimit=@llimit,ulimit=@ulimit "
-                + " where tname= @tname and chkdatetime= @chkdatetime ";
+                + " where tname= @panelid and chkdatetime= @keychkdatetime ";
 
                 using (var conn = this.CreateConnection())
                 {
@@ -175,7 +175,9 @@ namespace MediInfoSysDal
                         conn.Open();
                     }
 
-                    return conn.Execute(sqlUpdate, chkResult) > 0;
+                    var param = new DynamicParameters(chkResult);
+                    param.AddDynamicParams(new { panelid = panelid, keychkdatetime = chkdatetime });
+                    return conn.Execute(sqlUpdate, param) > 0;
                 }
             }
             catch (Exception ex)
@@ -204,7 +206,7 @@ namespace MediInfoSysDal
                         conn.Open();
                     }
 
-                    return conn.Execute(sqlDelete, new { chkdatetime = chkResults.id, tname = chkResults.ResultName }) > 0;
+                    return conn.Execute(sqlDelete, new { chkdatetime = chkResults.ResultChkDateTime, tname = chkResults.ResultName }) > 0;
                 }
             }
             catch (Exception ex)

@@ -33,7 +33,7 @@ namespace MediInfoSysDal
             try
             {
                 string sql = string.Empty;
-                if (string.IsNullOrEmpty(UserDeviceID) || UserDeviceID.Equals("admin"))
+                if (string.IsNullOrEmpty(UserDeviceID) || UserDeviceID.ToLower().Equals("admin"))
                 {
                     sql = "select * from " + " t_checkresult where CheckDateTime >= @StartCheckTime and CheckDateTime <= @EndCheckTime";
                 }

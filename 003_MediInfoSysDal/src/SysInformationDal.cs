@@ -22,7 +22,7 @@ namespace MediInfoSysDal
         {
             try
             {
-                string sql = "select `Id`,`Type`,`ItemName`,`ProjectDesc` from " + " t_Sys_Information where Type=@Type";
+                string sql = "select `Id`,`Type` as SysType,`ItemName` as SysItemName,`ProjectDesc` as SysProjectDesc from " + " t_Sys_Information where Type=@Type";
 
                 using (var db = this.CreateConnection())
                 {
@@ -60,7 +60,7 @@ namespace MediInfoSysDal
                         conn.Open();
                     }
 
-                    return conn.Execute(sqlInsert, sysInformation) > 0;
+                    return conn.Execute(sqlInsert, new { Type = sysInformation.SysType, ItemName = sysInformation.SysItemName, ProjectDesc = sysInformation.SysProjectDesc }) > 0;
                 }
             }
             catch (Exception ex)
@@ -82,7 +82,7 @@ namespace MediInfoSysDal
             try
             {
                 string sqlUpdate = @" update t_Sys_Information set Type=@Type,ItemName=@ItemName,ProjectDesc=@ProjectDesc "
-                + " where Type= @Type";
+                + " where Type= @KeyType";
 
                 using (var conn = this.CreateConnection())
                 {
@@ -91,7 +91,7 @@ namespace MediInfoSysDal
                         conn.Open();
                     }
 
-                    return conn.Execute(sqlUpdate, sysInformation) > 0;
+                    return conn.Execute(sqlUpdate, new { Type = sysInformation.SysType, ItemName = sysInformation.SysItemName, ProjectDesc = sysInformation.SysProjectDesc, KeyType = Type }) > 0;
                 }
             }
             catch (Exception ex)

@@ -195,7 +195,7 @@ namespace MediInfoSysDal
             try
             {
                 string sqlUpdate = @" update testresults set chkdatetime=@chkdatetime,tname=@tname,chinesename=@chinesename,result=@result,unit=@unit,srllimit=@srllimit,tresult=@tresult,tresultVal=@tresultVal,datetime=@datetime,llimit=@llimit,ulimit=@ulimit "
-                + " where tname= @tname and chkdatetime= @chkdatetime ";
+                + " where tname= @panelid and chkdatetime= @keychkdatetime ";
 
                 using (var conn = this.CreateConnection())
                 {
@@ -204,7 +204,9 @@ namespace MediInfoSysDal
                         conn.Open();
                     }
 
-                    return conn.Execute(sqlUpdate, panelChkResult) > 0;
+                    var param = new DynamicParameters(panelChkResult);
+                    param.AddDynamicParams(new { panelid = panelid, keychkdatetime = chkdatetime });
+                    return conn.Execute(sqlUpdate, param) > 0;
                 }
             }
             catch (Exception ex)

@@ -60,6 +60,7 @@ namespace VAnalysisMangement.Tests
             Assert.Equal("Lucky", Assert.Single(found).Name);
             Assert.Empty(dal.FindAllPanelChkResult_DZ("20260101000000", "20260101235959", "D1002"));
             Assert.Single(dal.FindAllPanelChkResult_DZ("20260101000000", "20260101235959", "admin"));
+            Assert.Single(dal.FindAllPanelChkResult_DZ("20260101000000", "20260101235959", "Admin"));
             Assert.Empty(dal.FindAllPanelChkResult_DZ("20260102000000", "20260102235959", "admin"));
             Assert.Equal(new[] { "ALB", "GLU" }, dal.FindPanelChkItem_DZ("20260101103000", "1001").Select(i => i.tname).OrderBy(n => n));
             Assert.False(MySqlDb.Unreachable(() => dal.InsertPanelChkResult_DZ(rec, "20260101103000", "1001")));
@@ -82,9 +83,12 @@ namespace VAnalysisMangement.Tests
 
             var glu = dal.GetTestresultsBytName("其他").Single(r => r.tname == "GLU");
             Assert.Equal(5, glu.orderid);
+            // 以原项目名与原检测时间为键，检测时间也随之修改
             glu.result = "9.9";
-            Assert.True(dal.UpdateTestresults(glu, "", glu.chkdatetime));
-            Assert.Equal("9.9", dal.GetFindTestresults("select * from testresults where tname='GLU'").Single().result);
+            glu.chkdatetime = t0.AddMinutes(30);
+            Assert.True(dal.UpdateTestresults(glu, "GLU", t0.AddMinutes(5)));
+            var updated = dal.GetFindTestresults("select * from testresults where tname='GLU'").Single();
+            Assert.Equal(("9.9", t0.AddMinutes(30)), (updated.result, updated.chkdatetime));
             Assert.True(dal.DeleteTestresults(glu));
             Assert.Equal(2, dal.GetAllTestresults().Count);
 
@@ -108,10 +112,29 @@ namespace VAnalysisMangement.Tests
             Assert.Equal(2, dal.GetAllChkResults().Count);
             Assert.Single(dal.GetTestresults(1));
             Assert.Equal(2, dal.GetFindChkResults("select * from t_User_CheckResult").Count);
-            // 删除以 id 为检测时间、ResultName 为项目名
-            Assert.True(dal.DeleteTestresults(new ChkResult { id = "2026-02-01 09:00:00", ResultName = "ALB" }));
+            // 删除以 ResultChkDateTime 为检测时间、ResultName 为项目名
+            Assert.True(dal.DeleteTestresults(new ChkResult { id = "2", ResultChkDateTime = t0, ResultName = "ALB" }));
             Assert.Single(dal.GetAllChkResults());
             Assert.Null(MySqlDb.Unreachable(() => dal.GetChkResultByIDCard("白蛋")));
+        }
+
+        [Fact]
+        public void SysInformationIsInsertedReadUpdatedByItsTypeAndDeleted()
+        {
+            MySqlDb.Clear("t_Sys_Information");
+            var dal = new SysInformationDal();
+            Assert.True(dal.InsertSysInformation(new SysInformation { SysType = "3", SysItemName = "全血", SysProjectDesc = "样本类型" }));
+            Assert.True(dal.InsertSysInformation(new SysInformation { SysType = "4", SysItemName = "张三", SysProjectDesc = "送检者" }));
+            Assert.Equal(("3", "全血", "样本类型"), dal.GetSysInformation(3).Select(s => (s.SysType, s.SysItemName, s.SysProjectDesc)).Single());
+
+            Assert.True(dal.UpdateSysInformation(new SysInformation { SysType = "5", SysItemName = "李四", SysProjectDesc = "检验者" }, 4));
+            Assert.Empty(dal.GetSysInformation(4));
+            Assert.Equal("李四", dal.GetSysInformation(5).Single().SysItemName);
+            Assert.Equal("全血", dal.GetSysInformation(3).Single().SysItemName);
+
+            Assert.True(dal.DeleteSysInformation(new SysInformation { SysType = "3", SysItemName = "全血" }));
+            Assert.Empty(dal.GetSysInformation(3));
+            Assert.Null(MySqlDb.Unreachable(() => dal.GetSysInformation(5)));
         }
     }
 }
