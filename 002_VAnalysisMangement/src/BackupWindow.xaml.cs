@@ -64,8 +64,8 @@ namespace VAnalysisMangement
 
         private void btnRecover_Click(object sender, RoutedEventArgs e)
         {
-            // Any failure, such as a missing source or a locked or denied file, is only logged
-            // here. The user sees no message.
+            // Any failure, such as a missing source or a locked or denied file, is logged and
+            // shown to the user.
             try
             {
                 Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog();
@@ -100,6 +100,7 @@ namespace VAnalysisMangement
             catch (Exception ex)
             {
                 Logger.WriteError("BackupWindow.btnRecover_Click() Exception：", ex);
+                UMessageBox.Show((string)TryFindResource("Tip"), m_Language == 1 ? "Recover database failed!" : "恢复数据库失败!", MessageBoxButton.OK);
             }
         }
     }

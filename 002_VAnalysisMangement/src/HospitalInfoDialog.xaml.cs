@@ -26,8 +26,8 @@ namespace VAnalysisMangement
         HospitalSetting m_HospitalSettingInfo = new HospitalSetting();
         DBAccess m_db = new DBAccess();
         /// <summary>
-        /// Uploads are first copied into logoPath under their own file name. On save they are
-        /// copied over logoFile and removed.
+        /// Uploads are first copied into logoPath under their own file name with a "tmp_" prefix.
+        /// On save they are copied over logoFile and removed.
         /// </summary>
         private readonly string logoPath = "C:" + "\\ProgramData\\Animal_CDMS\\Logo";
         private readonly string logoFile = "C:" + "\\ProgramData\\Animal_CDMS\\Logo\\logo.png";
@@ -124,8 +124,7 @@ namespace VAnalysisMangement
                     var strFileName = openFileDig.FileName;
                     string strMsg = string.Empty;
                     string strTip = this.FindResource("Tip") as string;
-                    // The current logo stays untouched until the user saves, unless the upload is
-                    // itself named logo.png.
+                    // The current logo stays untouched until the user saves.
                     if (CopyUploadLogoFileToTmpFile(strFileName))
                     {
                         LoadImage(m_strTmpLoadFile);
@@ -133,6 +132,7 @@ namespace VAnalysisMangement
                         m_bSaveLogoTag = true;
                         m_bDeleteLogTag = false;
                         ImgPng.Visibility = System.Windows.Visibility.Visible;
+                        btnDeleteLogo.Visibility = System.Windows.Visibility.Visible;
                         strMsg = this.FindResource("LogoUploadSucceed") as string;
                     }
                     else
@@ -177,9 +177,8 @@ namespace VAnalysisMangement
 
                 if (!Directory.Exists(logoPath)) { Directory.CreateDirectory(logoPath); }
                 string fileName = System.IO.Path.GetFileName(sourceName);
-                // An upload named logo.png lands directly on logoFile here, replacing the current
-                // logo before any save.
-                m_strTmpLoadFile = logoPath + "\\" + fileName;
+                // The prefix keeps an upload named logo.png off logoFile until the user saves.
+                m_strTmpLoadFile = logoPath + "\\tmp_" + fileName;
                 info.CopyTo(m_strTmpLoadFile, true);
                 return true;
             }
@@ -254,8 +253,8 @@ namespace VAnalysisMangement
             //保存logo标记有效，临时文件移动到统一路径
             if (m_bSaveLogoTag)
             {
-                // The comparison ignores case, as Windows paths do. An upload already named
-                // logo.png is the logo file itself, so it is neither copied nor deleted.
+                // The comparison ignores case, as Windows paths do. The upload copy has a "tmp_"
+                // prefix, so it is never the logo file itself.
                 if (!string.Equals(m_strTmpLoadFile, logoFile, StringComparison.OrdinalIgnoreCase))
                 {
                     CopyTempFileToLogoFile(m_strTmpLoadFile);

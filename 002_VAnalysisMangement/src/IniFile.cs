@@ -83,10 +83,8 @@ namespace VAnalysisMangement
                 else
                 {
                     int result = Def;
-                    // TryParse sets result to 0 on failure, so a non-numeric value such as "abc"
-                    // returns 0, not Def.
-                    int.TryParse(temp.ToString(), out result);
-                    return result;
+                    // A non-numeric value such as "abc" returns Def.
+                    return int.TryParse(temp.ToString(), out result) ? result : Def;
                 }
             }
             catch (Exception err)
@@ -174,7 +172,8 @@ namespace VAnalysisMangement
         {
             try
             {
-                IniFile.WritePrivateProfileStruct(Section, "", IntPtr.Zero, 0U, this.path);
+                // A null key removes the whole section with its keys.
+                IniFile.WritePrivateProfileString(Section, null, null, this.path);
             }
             catch (Exception err)
             {

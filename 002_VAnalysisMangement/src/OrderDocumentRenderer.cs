@@ -446,12 +446,11 @@ namespace VAnalysisMangement
                     {
                         absv = item.result;
                     }
-                    // A result containing "---" gets no bar cell, so that row ends after the unit
-                    // column.
-                    if (!item.result.Contains("---"))
+                    // A result containing "---", or one that is not a number, gets no bar cell, so
+                    // that row ends after the unit column.
+                    double a;
+                    if (!item.result.Contains("---") && double.TryParse(absv, out a))
                     {
-                        double a;
-                        double.TryParse(absv, out a);
                         double b;
                         // A lower limit of 0, or a missing one, is treated as a range starting at
                         // zero. Results from 0 up to the upper limit fill the middle third.

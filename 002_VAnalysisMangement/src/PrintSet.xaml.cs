@@ -41,6 +41,10 @@ namespace VAnalysisMangement
                 {
                     HA5RadButton.IsChecked = true;
                 }
+                else if (m_PaperType == ResultPrintPaperType.TypeA5_V)
+                {
+                    VA5RadButton.IsChecked = true;
+                }
                 else if (m_PaperType == ResultPrintPaperType.TypeA4)
                 {
                     A4RadButton.IsChecked = true;

@@ -23,10 +23,9 @@ namespace VAnalysisMangement
 
         private void BtnOK_Click(object sender, RoutedEventArgs e)
         {
-            // An unpicked date falls back to the current time, not midnight. An empty start with
-            // the end picked as today gives, say, 14:00 > 00:00 and shows the error.
-            var SelectStartDate = StartDate.SelectedDate ?? DateTime.Now;
-            var SelectEndDate = EndDate.SelectedDate ?? DateTime.Now;
+            // An unpicked date falls back to today at midnight, as a picked date is.
+            var SelectStartDate = StartDate.SelectedDate ?? DateTime.Today;
+            var SelectEndDate = EndDate.SelectedDate ?? DateTime.Today;
 
             if (SelectStartDate > SelectEndDate)
             {

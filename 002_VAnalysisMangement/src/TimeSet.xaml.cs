@@ -92,9 +92,8 @@ namespace VAnalysisMangement
             try
             {
                 m_minute = Convert.ToInt32(TexMinute.Text) - 1;
-                // Stepping down from 1, or from 0, lands on 59, so this button never produces 0.
-                // Stepping up from 59 does.
-                if (m_minute < 1)//小于1分钟回到59分钟
+                // Stepping down wraps 0 to 59, as stepping up wraps 59 to 0.
+                if (m_minute < 0)//小于0分钟回到59分钟
                 {
                     m_minute = 59;
                 }

@@ -350,6 +350,15 @@ namespace VAnalysisMangement
             catch (Exception ex)
             {
                 Logger.WriteError("Version.AutoUpdate() Exception：", ex);
+                //与返回错误码时相同：关闭进度并显示错误
+                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal
+                    , new ThreadStart(
+                    delegate
+                    {
+                        this.updateProcessBar.Visibility = Visibility.Hidden;
+                        lblProcess.Visibility = Visibility.Hidden;
+                        lblNewVersionTag.Content = (string)this.FindResource("ErrorCode") + ex.Message;
+                    }));
             }
         }
 
