@@ -91,14 +91,16 @@ namespace VAnalysisMangement
         private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             
-            // The restart happens in OnExit. When IsTerminating is false the process keeps
-            // running, and it restarts only after it later exits.
+            // When IsTerminating is false the process keeps running, and OnExit restarts it after
+            // it later exits. A terminating process never reaches OnExit, so it is started again
+            // here.
             this.m_bRestartFlag = true;
             String Message = "App.CurrentDomain_UnhandledException Occurred:\n";
 
             if (e.IsTerminating)
             {
                 Message += "The program has a fatal error and will terminate!\n";
+                System.Diagnostics.Process.Start(System.Reflection.Assembly.GetExecutingAssembly().Location.Replace(".dll",".exe"));
             }
             Message += "Catch unhandled exceptions: ";
             // ExceptionObject need not derive from Exception. Non-Exception objects are appended

@@ -267,8 +267,10 @@ namespace VAnalysisMangement
         {
             try
             {
-                string strSql = "update t_HospitalSetting set HospitalName='" + SqlText(hospitalSetting.HospitalName) + "',HospitalAddress='" + SqlText(hospitalSetting.HospitalAddress) + "',HospitalTelephone='" + SqlText(hospitalSetting.HospitalTelephone) + "',HospitalNameLogoFIlePath='" + SqlText(hospitalSetting.HospitalNameLogoFIlePath) + "';";
-                SqlData.CreateInstance().ExecuteNonQuery(strSql);
+                string strSql = "update t_HospitalSetting set HospitalName=@HospitalName,HospitalAddress=@HospitalAddress,HospitalTelephone=@HospitalTelephone,HospitalNameLogoFIlePath=@HospitalNameLogoFIlePath;";
+                SqlData.CreateInstance().ExecuteNonQuery(strSql, 0, new Dictionary<string, object> {
+                    { "@HospitalName", hospitalSetting.HospitalName }, { "@HospitalAddress", hospitalSetting.HospitalAddress },
+                    { "@HospitalTelephone", hospitalSetting.HospitalTelephone }, { "@HospitalNameLogoFIlePath", hospitalSetting.HospitalNameLogoFIlePath } });
             }
             catch (Exception ex)
             {
@@ -356,15 +358,15 @@ namespace VAnalysisMangement
                     if (Language == 1)
                     {
                         strSql = "insert into t_Sys_Information_En(Type,ItemName,ProjectDesc) " +
-                           " values(" + nType.ToString() + ",'" + SqlText(Item) + "','" + ProjectDesc + "');";
+                           " values(" + nType.ToString() + ",@ItemName,@ProjectDesc);";
                     }
                     else
                     {
                         strSql = "insert into t_Sys_Information(Type,ItemName,ProjectDesc) " +
-                           " values(" + nType.ToString() + ",'" + SqlText(Item) + "','" + ProjectDesc + "');";
+                           " values(" + nType.ToString() + ",@ItemName,@ProjectDesc);";
                     }
 
-                    SqlData.CreateInstance().ExecuteNonQuery(strSql);
+                    SqlData.CreateInstance().ExecuteNonQuery(strSql, 0, new Dictionary<string, object> { { "@ItemName", Item }, { "@ProjectDesc", ProjectDesc } });
                 }
             }
             catch (Exception ex)
@@ -495,7 +497,7 @@ namespace VAnalysisMangement
                     {
                         DBAccess DBMysqlMan = new DBAccess();
                         int langIndex = 0;
-                        if (DBMysqlMan.GetSysInfo(11, 1, 0).FirstOrDefault().Equals("英文"))
+                        if ("英文".Equals(DBMysqlMan.GetSysInfo(11, 1, 0).FirstOrDefault()))
                         {
                             langIndex = 1;
                         }
@@ -519,6 +521,7 @@ namespace VAnalysisMangement
                         List<Testresults_DZ> testresultsList = _panelChkResultDal.FindPanelChkItem_DZ(item.CheckDateTime.ToString(), item.MachineId);
                         string InsertSql1 = string.Empty;
                         string InsertSql2 = "insert into t_CheckItems(Resultid,TName,Result,Unit,Srllimit,TResult,TResultVal,Datetime,LLimit,ULimit,UnitType,OrderID,MachineID) values";
+                        nRowNum = 0;
                         foreach (Testresults_DZ test in testresultsList)
                         {
                             if (test.unit.Equals("g/dL") || test.unit.Equals("mg/dL"))
@@ -775,7 +778,7 @@ namespace VAnalysisMangement
                 }
                 DBAccess DBMysqlMan = new DBAccess();
                 int langIndex = 0;
-                if (DBMysqlMan.GetSysInfo(11, 1, 0).FirstOrDefault().Equals("英文"))
+                if ("英文".Equals(DBMysqlMan.GetSysInfo(11, 1, 0).FirstOrDefault()))
                 {
                     langIndex = 1;
                 }
@@ -1385,15 +1388,7 @@ namespace VAnalysisMangement
             {
                 if (null != keyWord)
                 {
-                    keyWord = keyWord.Replace("/", "\\/");
                     keyWord = keyWord.Replace("'", "''");
-                    keyWord = keyWord.Replace("[", "\\[");
-                    keyWord = keyWord.Replace("]", "\\]");
-                    keyWord = keyWord.Replace("%", "\\%");
-                    keyWord = keyWord.Replace("&", "\\&");
-                    keyWord = keyWord.Replace("_", "\\_");
-                    keyWord = keyWord.Replace("(", "\\(");
-                    keyWord = keyWord.Replace(")", "\\)");
                 }
 
                 return keyWord;
@@ -1451,7 +1446,7 @@ namespace VAnalysisMangement
             try
             {
                 RecordAllInfo xJson = (RecordAllInfo)sender;
-                string strSql = "SELECT CheckDateTime FROM t_CheckResult where CheckDateTime='" + SqlText(xJson.obr.chktime) + "'";
+                string strSql = "SELECT CheckDateTime FROM t_CheckResult where CheckDateTime='" + SqlText(xJson.obr.chktime) + "' and MachineId='" + SqlText(xJson.msh.machineid) + "'";
                 SQLiteDataReader reader = SqlData.CreateInstance().ExecuteQuery(strSql);
                 int nRowNum = 0;
                 foreach (OBXInfo npc in xJson.obxs)
@@ -1490,7 +1485,7 @@ namespace VAnalysisMangement
                     }
                     DBAccess DBMysqlMan = new DBAccess();
                     int langIndex = 0;
-                    if (DBMysqlMan.GetSysInfo(11, 1, 0).FirstOrDefault().Equals("英文"))
+                    if ("英文".Equals(DBMysqlMan.GetSysInfo(11, 1, 0).FirstOrDefault()))
                     {
                         langIndex = 1;
                     }
@@ -1648,6 +1643,7 @@ namespace VAnalysisMangement
                         double.TryParse(obx.result, out dTempResult);
                         if (bRecalc)
                         {
+                            dTempRatio = 1.0;
                             string strCondition = "ProjectName='" + SqlText(obx.tname.Replace("*", "")) + "' order by ProjectName";
                             string strTabName = "t_Project";
                             if (m_Language == 1)
@@ -2443,7 +2439,7 @@ namespace VAnalysisMangement
                 }
                 string strLng = lslnglist.FirstOrDefault();
                 int nLanguage = 0;
-                if (strLng.Equals("英文"))
+                if ("英文".Equals(strLng))
                 {
                     nLanguage = 1;
                 }

@@ -93,7 +93,7 @@ namespace VAnalysisMangement
         {
             try
             {
-                int head = 0, tail = 0;
+                int head = -1, tail = 0;
                 // Stops one byte short so RawData[i + 1] stays in range. An end marker split
                 // across two chunks is found on the next call.
                 for (int i = 0; i < RawData.Length - 1; i++)
@@ -105,7 +105,9 @@ namespace VAnalysisMangement
                         head = i;
                         continue;
                     }
-                    if (RawData[i] == 0x1C && RawData[i + 1] == 0x0D)
+                    // An end marker with no start byte since the last message is noise and ends no
+                    // message; it is dropped with the next message's bytes.
+                    if (RawData[i] == 0x1C && RawData[i + 1] == 0x0D && head >= tail)
                     {
                         int msglen = i - head - 1;
                         byte[] msg = new byte[msglen];
@@ -369,13 +371,13 @@ namespace VAnalysisMangement
                     GetElement(ref pack);
                 }
                 // The database is queried for every OBR segment. An exception can come from a
-                // missing first value from GetSysInfo(11, 1, 0), a non-integer delay setting or an
-                // unparseable check time. It skips all remaining fields and the closing CR.
+                // non-integer delay setting or an unparseable check time. It skips all remaining
+                // fields and the closing CR.
                 DBAccess db = new DBAccess();
                 int iLan = 0;
                 // A first value of "英文" selects iLan 1, anything else 0. iLan only picks which
                 // delay setting is read.
-                if (db.GetSysInfo(11, 1, 0).FirstOrDefault().Equals("英文"))
+                if ("英文".Equals(db.GetSysInfo(11, 1, 0).FirstOrDefault()))
                 {
                     iLan = 1;
                 }

@@ -280,7 +280,7 @@ namespace VAnalysisMangement
 
         //获取当前语言值
         string SysVal1 = m_db.GetSysInfo(11, 1, 0).FirstOrDefault();
-        if (SysVal1.Equals("英文"))
+        if ("英文".Equals(SysVal1))
         {
           Language = 1;
         }
@@ -293,7 +293,7 @@ namespace VAnalysisMangement
         {
           string strDicDeviceID = (string)this.TryFindResource("DicDeviceID");
           ShowMachineID(null, strDicDeviceID + RalviVex.SysStaticObject.UseDevId.Substring(1));
-          if (SysVal1.Equals("英文"))
+          if ("英文".Equals(SysVal1))
           {
             MainChinese.Visibility = Visibility.Hidden;
             Language = 1;
@@ -909,7 +909,7 @@ namespace VAnalysisMangement
               newObx.tname = strTName;
               newObx.result = ">" + nLine_up.ToString("f0");
             }
-            else if (nData >= nLine_up)
+            else if (upDowmLimit.ContainsKey(strTName) && nData >= nLine_up)
             {
               if (strTName != "BUN/CRE" && strTName != "Na/K" && strTName != "ALB/GLOB" && strTName != "AST/ALT" && strTName != "Ca*PHOS")
               {
@@ -1294,6 +1294,7 @@ namespace VAnalysisMangement
         AgeUint.Items.Add(comboBoxDicMonthStr);
         AgeUint.Items.Add(comboBoxDicDayStr);
         AgeUint.SelectedIndex = -1;
+        AgeUint.SelectionChanged -= this.AgeUint_SelectionChanged;
         AgeUint.SelectionChanged += this.AgeUint_SelectionChanged;
 
         string strDicAge = (string)this.TryFindResource("Age");
@@ -1669,7 +1670,7 @@ namespace VAnalysisMangement
             }
             string targetDir = Path.GetDirectoryName(target);//目标文件所在目录名
             Directory.CreateDirectory(targetDir); //若路径中所有的子目录都不存在，则创建路径中的所有目录
-            FileStream result = new FileStream(target, FileMode.Create);
+            using FileStream result = new FileStream(target, FileMode.Create);
             result.Write(e.Payload.TrimmedBuffer, indexOf, e.Payload.TrimmedBuffer.Length - indexOf);
             result.Close();
             if (RalviVex.SysStaticObject.UseDevId == "admin")
@@ -1703,7 +1704,7 @@ namespace VAnalysisMangement
             }
             string targetDir = Path.GetDirectoryName(target);//目标文件所在目录名
             Directory.CreateDirectory(targetDir); //若路径中所有的子目录都不存在，则创建路径中的所有目录
-            FileStream result = new FileStream(target, FileMode.Create);
+            using FileStream result = new FileStream(target, FileMode.Create);
             result.Write(e.Payload.TrimmedBuffer, indexOf, e.Payload.TrimmedBuffer.Length - indexOf);
             result.Close();
             if (RalviVex.SysStaticObject.UseDevId == "admin")
@@ -1862,7 +1863,7 @@ namespace VAnalysisMangement
           }
           string targetDir = Path.GetDirectoryName(target);//目标文件所在目录名
           Directory.CreateDirectory(targetDir); //若路径中所有的子目录都不存在，则创建路径中的所有目录
-          FileStream result = new FileStream(target, FileMode.Create);
+          using FileStream result = new FileStream(target, FileMode.Create);
           result.Write(e.Payload.TrimmedBuffer, indexOf, e.Payload.TrimmedBuffer.Length - indexOf);
           result.Close();
           if (RalviVex.SysStaticObject.UseDevId == "admin")
@@ -1873,8 +1874,8 @@ namespace VAnalysisMangement
         }
         else if(index3 > 0)
         {
-          string deviceID = strMsg.Substring(index2 + 45, 6);
-          string fileName = strMsg.Substring(index2 + 52, 15);
+          string deviceID = strMsg.Substring(index3 + 45, 6);
+          string fileName = strMsg.Substring(index3 + 52, 15);
           byte[] byteTemp = StringToByteArray(BitConverter.ToString(e.Payload.TrimmedBuffer).Replace("-", ""));
           byte[] SearchRarBytes = new byte[] { 0x37, 0x7A, 0xBC, 0xAF, 0x27, 0x1C };
           int indexOf = IndexOf(byteTemp, SearchRarBytes);
@@ -1886,7 +1887,7 @@ namespace VAnalysisMangement
           }
           string targetDir = Path.GetDirectoryName(target);//目标文件所在目录名
           Directory.CreateDirectory(targetDir); //若路径中所有的子目录都不存在，则创建路径中的所有目录
-          FileStream result = new FileStream(target, FileMode.Create);
+          using FileStream result = new FileStream(target, FileMode.Create);
           result.Write(e.Payload.TrimmedBuffer, indexOf, e.Payload.TrimmedBuffer.Length - indexOf);
           result.Close();
           if (RalviVex.SysStaticObject.UseDevId == "admin")
@@ -2185,8 +2186,8 @@ namespace VAnalysisMangement
         Synchronization syn = new Synchronization();
         if (syn.ShowDialog() == true)//时间转化成时间戳
         {
-          DateTime StartDate = syn.StartDate.SelectedDate ?? DateTime.Now;
-          DateTime EndDate = syn.EndDate.SelectedDate ?? DateTime.Now;
+          DateTime StartDate = syn.StartDate.SelectedDate ?? DateTime.Today;
+          DateTime EndDate = syn.EndDate.SelectedDate ?? DateTime.Today;
           long start = Get1970ToNowSeconds(StartDate);
           long end = Get1970ToNowSeconds(EndDate);
 
@@ -2344,7 +2345,7 @@ namespace VAnalysisMangement
       try
       {
         string SysVal1 = m_db.GetSysInfo(11, 1, 0).FirstOrDefault();
-        if (SysVal1.Equals("英文"))
+        if ("英文".Equals(SysVal1))
         {
           Language = 1;
         }
@@ -3148,6 +3149,14 @@ namespace VAnalysisMangement
       catch (Exception exp)
       {
         Logger.WriteError("WinMain.ThreadMethod() Exception：", exp);
+        //同步失败也结束同步状态并关闭进度条
+        SyncDataIng = false;
+        this.Dispatcher.BeginInvoke(new Action(() =>
+        {
+          SyncWait.Visibility = Visibility.Hidden;
+          ProgressBar1.Visibility = Visibility.Hidden;
+          Progress1.ProgressValue = 0;
+        }));
       }
     }
 

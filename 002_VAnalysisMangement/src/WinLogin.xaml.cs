@@ -40,7 +40,7 @@ namespace VAnalysisMangement
                     resources.Add(item);
                 }
 
-                if (SysInfoList.FirstOrDefault().Equals("英文"))
+                if ("英文".Equals(SysInfoList.FirstOrDefault()))
                 {
                     requestedCulture = @"Resources\en-us.xaml";
                     Thickness markginUser = new Thickness(10, 0, 0, 0);

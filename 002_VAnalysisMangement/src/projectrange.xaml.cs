@@ -47,19 +47,16 @@ namespace VAnalysisMangement
                 {
                     infos.Add(new ProjectItemRange()
                     {
+                        // 行为 序号 加上所选的八列
                         Num = listItem[0],
                         ItemName = listItem[1],
                         ChineseName = listItem[2],
                         Lowerlimit = listItem[3],
                         Upperlimit = listItem[4],
-                        mSexKey = listItem[5],
-                        Unitname = listItem[6],
-                        Upperagelimit = listItem[7],
-                        Loweragelimit = listItem[8],
-                        Unit = listItem[9],
-                        EnUnit = listItem[10],
-                        Upperlinelimit = listItem[11],
-                        Lowerlinelimit = listItem[12]
+                        Unitname = listItem[5],
+                        EnUnit = listItem[6],
+                        Lowerlinelimit = listItem[7],
+                        Upperlinelimit = listItem[8]
                     });
                 }
             }

@@ -73,12 +73,13 @@ namespace VAnalysisMangement.Tests
             LocalDb.ClearRecords();
             SysStaticObject.UseDevId = "D1001";
             var remote = new PanelChkResultDal();
-            foreach (string t in new[] { "20260105080000", "20260105090000", "20260105100000" })
+            foreach (string t in new[] { "20260105080000", "20260105090000", "20260105093000", "20260105100000" })
             {
                 remote.InsertPanelChkResult_DZ("('" + t + "','Canine','1.0','C','Pet" + t.Substring(8, 2) + "','Tom','雄性','3','h1','h2','" + t + "','Serum','1001','','P','L','1')", t, "1001");
             }
-            // 09:00 的记录没有项目
-            remote.InsertPanelChkItems_DZ("('20260105080000','ALB','30','g/L',1,0,'','N','30','25','40','1001'),('20260105100000','ALB','31','g/L',1,0,'','N','31','25','40','1001')", "", "1001");
+            // 09:00 的记录没有项目；09:30 的是英制单位，其后 10:00 的仍是国际单位
+            remote.InsertPanelChkItems_DZ("('20260105080000','ALB','30','g/L',1,0,'','N','30','25','40','1001'),('20260105100000','ALB','31','g/L',1,0,'','N','31','25','40','1001'),"
+                + "('20260105093000','ALB','3.1','g/dL',1,0,'','N','3.1','2.5','4','1001')", "", "1001");
             var db = new DBAccess();
             Assert.True(db.NetMySql_SyncChkTime("20260105080000", "20260105080000", "1001"));
 
@@ -89,9 +90,10 @@ namespace VAnalysisMangement.Tests
 
             Assert.True(db.NetMySql_SyncChkTime("20260105000000", "20260106000000", "D1001"));
             var recs = db.FindRecord("20260105000000", "20260106000000", "");
-            Assert.Equal(new[] { "20260105100000", "20260105090000", "20260105080000" }, recs.Select(r => r.obr.chktime));
-            Assert.Empty(recs[1].obxs);
-            Assert.Single(recs[2].obxs);
+            Assert.Equal(new[] { "20260105100000", "20260105093000", "20260105090000", "20260105080000" }, recs.Select(r => r.obr.chktime));
+            Assert.Equal((0, 1), (Assert.Single(recs[0].obxs).unittype, Assert.Single(recs[1].obxs).unittype));
+            Assert.Empty(recs[2].obxs);
+            Assert.Single(recs[3].obxs);
         }
     }
 }

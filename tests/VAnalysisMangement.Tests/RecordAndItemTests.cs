@@ -91,8 +91,10 @@ namespace VAnalysisMangement.Tests
         {
             LocalDb.ClearRecords();
             SysStaticObject.UseDevId = "admin";
-            db.NewRecord(Record("20260201093000", "Lucky", "雄性", "1001", "GLU", "5.2", "mmol/L", "ALT", "42", "U/L"), null);
+            // 名字中的 _ / ( ) % 原样存入
+            db.NewRecord(Record("20260201093000", "Lucky_2/(B) 5%", "雄性", "1001", "GLU", "5.2", "mmol/L", "ZZZ", "7", "u", "ALT", "42", "U/L"), null);
             var rec = Assert.Single(db.FindRecord("20260201093000", null, null));
+            Assert.Equal("Lucky_2/(B) 5%", rec.pid.petname);
 
             // WinMain.GetCaseInfos 与 btnUpdateRecord_Click：编辑后的资料；结果按英制单位显示(GLU×G2En)
             double g2en = double.Parse(db.GetListListString("G2En", "t_Project", "ProjectName='GLU'")[0][1]);
@@ -103,6 +105,7 @@ namespace VAnalysisMangement.Tests
                 obxsinfo = rec.obxs,
             };
             ci.obxs.Add(new OBXShow { tname = "GLU", result = (5.2 * g2en).ToString("f1") });
+            ci.obxs.Add(new OBXShow { tname = "ZZZ", result = "7" });   // 无换算比例的项目
             ci.obxs.Add(new OBXShow { tname = "ALT", result = "45" });
             db.UpdateRecord(ci, 1, 0);
 
@@ -114,6 +117,7 @@ namespace VAnalysisMangement.Tests
             // 存回记录自身的国际单位
             Assert.Equal(5.2, double.Parse(back.obxs.Single(o => o.tname == "GLU").result), 2);
             Assert.Equal(45, double.Parse(back.obxs.Single(o => o.tname == "ALT").result));
+            Assert.Equal(7, double.Parse(back.obxs.Single(o => o.tname == "ZZZ").result));
         }
 
         [Fact]
