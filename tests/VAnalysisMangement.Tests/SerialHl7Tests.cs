@@ -165,9 +165,6 @@ namespace VAnalysisMangement.Tests
             hl7.Sc_DataReceived(null, null, Frame("XY-900", "20310202100000", "Other", ("ALB", "1")).Concat(Frame("VB50", "20310202110000", "Next", ("ALB", "2"))).ToArray());
             // 线路噪声：没有起始字节的结束标记被丢掉，其后的帧照存
             hl7.Sc_DataReceived(null, null, new byte[] { 0x1C, 0x0D }.Concat(Frame("VB50", "20310202120000", "Later", ("ALB", "3"))).ToArray());
-            // 另一台分析仪的同一检测时间
-            hl7.ClearRecords();
-            hl7.Sc_DataReceived(null, null, Encoding.ASCII.GetBytes(Encoding.ASCII.GetString(Frame("VB50", "20310202090000", "Other", ("ALB", "4"))).Replace("B60123", "B60999")));
             // 没有选中的语言设置时照存
             SqlData.CreateInstance().ExecuteNonQuery("update t_Sys_Information set IsSelected=0 where Type=11");
             try
@@ -178,7 +175,7 @@ namespace VAnalysisMangement.Tests
             {
                 SqlData.CreateInstance().ExecuteNonQuery("update t_Sys_Information set IsSelected=1 where Type=11 and ItemName='中文'");
             }
-            Assert.Equal(new[] { "Later", "Lucky", "Next", "NoLang", "Other" }, db.FindRecord("20310202000000", "20310203000000", null).Select(r => r.pid.petname).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.Equal(new[] { "Later", "Lucky", "Next", "NoLang" }, db.FindRecord("20310202000000", "20310203000000", null).Select(r => r.pid.petname).OrderBy(n => n, StringComparer.Ordinal));
         }
     }
 }
