@@ -253,15 +253,10 @@ namespace VAnalysisMangement
             //保存logo标记有效，临时文件移动到统一路径
             if (m_bSaveLogoTag)
             {
-                // The comparison ignores case, as Windows paths do. The upload copy has a "tmp_"
-                // prefix, so it is never the logo file itself.
-                if (!string.Equals(m_strTmpLoadFile, logoFile, StringComparison.OrdinalIgnoreCase))
+                CopyTempFileToLogoFile(m_strTmpLoadFile);
+                if (File.Exists(m_strTmpLoadFile))
                 {
-                    CopyTempFileToLogoFile(m_strTmpLoadFile);
-                    if (File.Exists(m_strTmpLoadFile))
-                    {
-                        File.Delete(m_strTmpLoadFile);
-                    }
+                    File.Delete(m_strTmpLoadFile);
                 }
             }
 
