@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# 在本机 127.0.0.1 上启动 MariaDB，建库、建用户并载入远程数据库结构（003_MediInfoSysDal/src/mysql_schema.sql）。
+# 在本机 127.0.0.1 上启动 MariaDB，建库、建用户并载入远程数据库结构（MediInfoSysDal/mysql_schema.sql）。
 # 程序与测试用环境变量 VANALYSIS_MYSQL 指向这里（见 README）。
 set -euo pipefail
 cd "$(dirname "$0")/.."
@@ -42,7 +42,7 @@ GRANT ALL PRIVILEGES ON \`$DB\`.* TO '$DBUSER'@'localhost';
 GRANT ALL PRIVILEGES ON \`$DB\`.* TO '$DBUSER'@'127.0.0.1';
 FLUSH PRIVILEGES;
 SQL
-mariadb "$DB" < 003_MediInfoSysDal/src/mysql_schema.sql
+mariadb "$DB" < MediInfoSysDal/mysql_schema.sql
 # 较早建好的库：补上 testresults.orderid
 mariadb "$DB" -e 'ALTER TABLE testresults ADD COLUMN IF NOT EXISTS `orderid` INT AS (`idorder`) VIRTUAL'
 echo "MariaDB ready: server=127.0.0.1;database=$DB;uid=$DBUSER"
