@@ -16,13 +16,13 @@ namespace VAnalysisMangement.Tests
         {
             for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
             {
-                string src = Path.Combine(dir.FullName, "002_VAnalysisMangement", "src");
+                string src = Path.Combine(dir.FullName, "VAnalysisMangement");
                 if (Directory.Exists(src))
                 {
                     return src;
                 }
             }
-            throw new DirectoryNotFoundException("002_VAnalysisMangement/src");
+            throw new DirectoryNotFoundException("VAnalysisMangement");
         }
 
         [Fact]
