@@ -14,7 +14,7 @@ namespace MediInfoSysDal
         private static string mediInfoSysDBConnect => Environment.GetEnvironmentVariable("VANALYSIS_MYSQL") ?? "server=203.0.113.10;database=sample_db;uid=app_user;pwd=<password>;charset=utf8;SslMode=None;";
 
         #region
-        public static DbConnection MySQLConnection__Sync = new MySqlConnection(mediInfoSysDBConnect);
+        public static DbConnection MySQLConnection_Sync = new MySqlConnection(mediInfoSysDBConnect);
         #endregion
 
         #region 内部函数
@@ -35,27 +35,27 @@ namespace MediInfoSysDal
             }
         }
 
-        public void OpenMySqlConn__Sync()
+        public void OpenMySqlConn_Sync()
         {
-            if (MySQLConnection__Sync == null)
+            if (MySQLConnection_Sync == null)
             {
-                MySQLConnection__Sync = new MySqlConnection(mediInfoSysDBConnect);
+                MySQLConnection_Sync = new MySqlConnection(mediInfoSysDBConnect);
             }
-            if (MySQLConnection__Sync.State != ConnectionState.Open)
+            if (MySQLConnection_Sync.State != ConnectionState.Open)
             {
-                MySQLConnection__Sync.Open();
+                MySQLConnection_Sync.Open();
             }
         }
 
-        public void CloseMySqlConn__Sync()
+        public void CloseMySqlConn_Sync()
         {
-            if (MySQLConnection__Sync == null)
+            if (MySQLConnection_Sync == null)
             {
-                MySQLConnection__Sync = new MySqlConnection(mediInfoSysDBConnect);
+                MySQLConnection_Sync = new MySqlConnection(mediInfoSysDBConnect);
             }
-            if (MySQLConnection__Sync.State == ConnectionState.Open)
+            if (MySQLConnection_Sync.State == ConnectionState.Open)
             {
-                MySQLConnection__Sync.Close();
+                MySQLConnection_Sync.Close();
             }
         }
         #endregion

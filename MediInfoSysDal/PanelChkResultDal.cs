@@ -94,19 +94,19 @@ namespace MediInfoSysDal
         /// 查询检测记录
         /// </summary>
         /// <returns></returns>
-        public List<Testresults_DZ> FindPanelChkItem_DZ2(string strCheckTime, string strMachineID)
+        public List<Testresults_DZ> FindPanelChkItem_DZ_Sync(string strCheckTime, string strMachineID)
         {
             var list = new List<Testresults_DZ>();
             try
             {
                 string sql = "select * from " + " t_checkitems where Resultid = @Resultid and (MachineID = @MachineID or MachineID IS NULL);";
 
-                if (BaseDBDal.MySQLConnection__Sync.State != ConnectionState.Open)
+                if (BaseDBDal.MySQLConnection_Sync.State != ConnectionState.Open)
                 {
-                    BaseDBDal.MySQLConnection__Sync.Open();
+                    BaseDBDal.MySQLConnection_Sync.Open();
                 }
 
-                list = BaseDBDal.MySQLConnection__Sync.Query<Testresults_DZ>(sql, new { Resultid = strCheckTime ?? string.Empty, MachineID = strMachineID ?? string.Empty }).ToList();
+                list = BaseDBDal.MySQLConnection_Sync.Query<Testresults_DZ>(sql, new { Resultid = strCheckTime ?? string.Empty, MachineID = strMachineID ?? string.Empty }).ToList();
             }
             catch (Exception ex)
             {

@@ -3111,7 +3111,7 @@ namespace VAnalysisMangement
             "'" + dz.Errcode + "','" + dz.PanelId + "','" + dz.panellot + "','" + dz.PanelIndex + "'" +
             ");";
           allinfo.Add(str);
-          List<Testresults_DZ> tempDzList2 = _panelChkResultDal.FindPanelChkItem_DZ2(dz.CheckDateTime.ToString(), dz.MachineId);
+          List<Testresults_DZ> tempDzList2 = _panelChkResultDal.FindPanelChkItem_DZ_Sync(dz.CheckDateTime.ToString(), dz.MachineId);
           string strValue = string.Empty;
           string str2 = "insert into t_CheckItems(Resultid,TName,Result,Unit,Srllimit,TResult,TResultVal,Datetime,LLimit,ULimit,UnitType,OrderID,MachineID) values";
           foreach (var testRes in tempDzList2)
@@ -3127,7 +3127,7 @@ namespace VAnalysisMangement
             allinfo.Add(str2);
           }
         }
-        _panelChkResultDal.CloseMySqlConn__Sync();
+        _panelChkResultDal.CloseMySqlConn_Sync();
         m_db.InsertCheckItemResult_DZ(allinfo);
         Progress1.ProgressValue = 100;
         this.Dispatcher.BeginInvoke(new Action(() =>
