@@ -131,7 +131,7 @@ namespace MediInfoSysDal
         /// 添加检测结果
         /// </summary>
         /// <returns></returns>
-        public bool InsertTestresults(ChkResult ChkResult)
+        public bool InsertTestresults(ChkResult chkResult)
         {
 
             try
@@ -146,7 +146,7 @@ namespace MediInfoSysDal
                         conn.Open();
                     }
 
-                   return conn.Execute(sqlInsert, ChkResult) > 0;
+                   return conn.Execute(sqlInsert, chkResult) > 0;
                 }
             }
             catch (Exception ex)
@@ -192,7 +192,7 @@ namespace MediInfoSysDal
         /// 删除检测结果
         /// </summary>
         /// <returns></returns>
-        public bool DeleteTestresults(ChkResult chkResults)
+        public bool DeleteTestresults(ChkResult chkResult)
         {
             try
             {
@@ -206,7 +206,7 @@ namespace MediInfoSysDal
                         conn.Open();
                     }
 
-                    return conn.Execute(sqlDelete, new { chkdatetime = chkResults.ResultChkDateTime, tname = chkResults.ResultName }) > 0;
+                    return conn.Execute(sqlDelete, new { chkdatetime = chkResult.ResultChkDateTime, tname = chkResult.ResultName }) > 0;
                 }
             }
             catch (Exception ex)

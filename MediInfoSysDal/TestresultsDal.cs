@@ -132,7 +132,7 @@ namespace MediInfoSysDal
         /// 添加检测结果
         /// </summary>
         /// <returns></returns>
-        public bool InsertTestresults(Testresults panelChkResult)
+        public bool InsertTestresults(Testresults testresults)
         {
 
             try
@@ -147,7 +147,7 @@ namespace MediInfoSysDal
                         conn.Open();
                     }
 
-                   return conn.Execute(sqlInsert, panelChkResult) > 0;
+                   return conn.Execute(sqlInsert, testresults) > 0;
                 }
             }
             catch (Exception ex)
@@ -189,7 +189,7 @@ namespace MediInfoSysDal
         /// 修改检测结果
         /// </summary>
         /// <returns></returns>
-        public bool UpdateTestresults(Testresults panelChkResult, string panelid, DateTime chkdatetime)
+        public bool UpdateTestresults(Testresults testresults, string panelid, DateTime chkdatetime)
         {
 
             try
@@ -204,7 +204,7 @@ namespace MediInfoSysDal
                         conn.Open();
                     }
 
-                    var param = new DynamicParameters(panelChkResult);
+                    var param = new DynamicParameters(testresults);
                     param.AddDynamicParams(new { panelid = panelid, keychkdatetime = chkdatetime });
                     return conn.Execute(sqlUpdate, param) > 0;
                 }
