@@ -5,7 +5,6 @@ using System.Linq;
 using Dapper;
 using MediInfoSysModels;
 using MySql.Data.MySqlClient;
-using MediInfoSysDal;
 using LogHelper;
 
 namespace MediInfoSysDal
@@ -137,9 +136,9 @@ namespace MediInfoSysDal
             }
             catch (Exception ex)
             {
-                if (ex is MySqlException)
+                if (ex is MySqlException mySqlException)
                 {
-                    if(((MySqlException)ex).Number == 1062)
+                    if (mySqlException.Number == 1062)
                     {
                         LogHelper.Logger.WriteInfo("An index constraint violation exception occurred,This exception can be ignored");
                         return true;
@@ -178,9 +177,9 @@ namespace MediInfoSysDal
             }
             catch (Exception ex)
             {
-                if (ex is MySqlException)
+                if (ex is MySqlException mySqlException)
                 {
-                    if (((MySqlException)ex).Number == 1062)
+                    if (mySqlException.Number == 1062)
                     {
                         LogHelper.Logger.WriteInfo("An index constraint violation exception occurred,This exception can be ignored");
                         return true;
