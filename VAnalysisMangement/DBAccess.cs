@@ -480,7 +480,7 @@ namespace VAnalysisMangement
         {
             try
             {
-                int nRowNum = 0;
+                int nUnitType = 0;
                 List<PanelChkResult_DZ> panelChkResultList = _panelChkResultDal.FindAllPanelChkResult_DZ(strStartTime, strEndTime, UserDeviceID).OrderBy(a => a.CheckDateTime).ToList();
                 List<string> lsItems = new List<string>();
                 foreach (PanelChkResult_DZ item in panelChkResultList)
@@ -521,12 +521,12 @@ namespace VAnalysisMangement
                         List<Testresults_DZ> testresultsList = _panelChkResultDal.FindPanelChkItem_DZ(item.CheckDateTime.ToString(), item.MachineId);
                         string InsertSql1 = string.Empty;
                         string InsertSql2 = "insert into t_CheckItems(Resultid,TName,Result,Unit,Srllimit,TResult,TResultVal,Datetime,LLimit,ULimit,UnitType,OrderID,MachineID) values";
-                        nRowNum = 0;
+                        nUnitType = 0;
                         foreach (Testresults_DZ test in testresultsList)
                         {
                             if (test.unit.Equals("g/dL") || test.unit.Equals("mg/dL"))
                             {
-                                nRowNum = 1;
+                                nUnitType = 1;
                                 break;
                             }
                         }
@@ -545,7 +545,7 @@ namespace VAnalysisMangement
                             {
                                 InsertSql1 = InsertSql1 + "('" + SqlText(test.Resultid) + "','" + SqlText(test.tname) + "','" + SqlText(test.result) + "','" + SqlText(test.unit) + "','" +
                                 SqlText(test.srllimit) + "','" + SqlText(test.tresult) + "','" + SqlText(test.tresultVal) + "','" +
-                                DateTime.Now.ToString("yyyyMMddHHmmss") + "','" + SqlText(test.llimit) + "','" + SqlText(test.ulimit) + "'," + nRowNum + "," + test.orderid + ",'" + SqlText(test.MachineID) + "'),";
+                                DateTime.Now.ToString("yyyyMMddHHmmss") + "','" + SqlText(test.llimit) + "','" + SqlText(test.ulimit) + "'," + nUnitType + "," + test.orderid + ",'" + SqlText(test.MachineID) + "'),";
                             }
                         }
                         InsertSql2 = InsertSql2 + InsertSql1;
@@ -887,10 +887,10 @@ namespace VAnalysisMangement
                     if (bUnitType)
                     {
                         string condition = "species='" + SqlText(PanelInfo.patientinfo.species) + "'";
-                        List<List<string>> lll = GetListListString("ProjectName,llimit,ulimit,unit,ChineseName", "t_Project", condition);
-                        if (lll.Count == 0)
+                        List<List<string>> lsProjectRows = GetListListString("ProjectName,llimit,ulimit,unit,ChineseName", "t_Project", condition);
+                        if (lsProjectRows.Count == 0)
                         {
-                            lll = GetListListString("ProjectName,llimit,ulimit,unit,ChineseName", "t_Project", "");
+                            lsProjectRows = GetListListString("ProjectName,llimit,ulimit,unit,ChineseName", "t_Project", "");
                         }
                     }
                     _Testresults.chkdatetime = dtChk;
@@ -1448,13 +1448,13 @@ namespace VAnalysisMangement
                 RecordAllInfo xJson = (RecordAllInfo)sender;
                 string strSql = "SELECT CheckDateTime FROM t_CheckResult where CheckDateTime='" + SqlText(xJson.obr.chktime) + "' and MachineId='" + SqlText(xJson.msh.machineid) + "'";
                 SQLiteDataReader reader = SqlData.CreateInstance().ExecuteQuery(strSql);
-                int nRowNum = 0;
+                int nUnitType = 0;
                 foreach (OBXInfo npc in xJson.obxs)
                 {
                     string strUnit = npc.unit;
                     if (strUnit.Equals("g/dL") || strUnit.Equals("mg/dL"))
                     {
-                        nRowNum = 1;
+                        nUnitType = 1;
                         break;
                     }
                 }
@@ -1468,7 +1468,7 @@ namespace VAnalysisMangement
                     int ncount = 0;
                     foreach (OBXInfo npc in xJson.obxs)
                     {
-                        npc.unittype = nRowNum;
+                        npc.unittype = nUnitType;
                         string InsertSql = "insert into t_CheckItems(Resultid,TName,Result,Unit,Srllimit,TResult,TResultVal,Datetime,LLimit,ULimit,UnitType,OrderID,MachineID) values('" + SqlText(xJson.obr.chktime) + "','" + SqlText(npc.tname) + "','" +
                              SqlText(npc.result) + "','" + SqlText(npc.unit) + "','" + SqlText(npc.srllimit) + "','" + SqlText(npc.tresult) + "','" +
                              SqlText(npc.tresultVal) + "','" + SqlText(npc.datetime) + "','" + SqlText(npc.llimit) + "','" + SqlText(npc.ulimit) + "'," + npc.unittype + "," + ncount + ",'" + SqlText(xJson.msh.machineid) + "')";

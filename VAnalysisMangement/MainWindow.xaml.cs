@@ -797,10 +797,10 @@ namespace VAnalysisMangement
         Dictionary<string, Plimit> upDowmLimit = new Dictionary<string, Plimit>();
         DateTime dtChkTime = StringToDateTime(rec.chktime);
         DateTime dtBirthday = StringToDateTime(rec.Birthday);
-        int nDays = (dtChkTime.Year - dtBirthday.Year) * 12 + dtChkTime.Month - dtBirthday.Month;
+        int nMonths = (dtChkTime.Year - dtBirthday.Year) * 12 + dtChkTime.Month - dtBirthday.Month;
         int ageType = 1;
         int sexType = 0;
-        if (nDays <= 6)
+        if (nMonths <= 6)
         {
           ageType = 0;
         }
@@ -829,15 +829,15 @@ namespace VAnalysisMangement
         string strWhere = "species='" + DBAccess.SQLEscape(rec.species) + "' and AgeType ='" + ageType + "' and Sex ='" + sexType + "' and UnitType = '" + intUint + "'";
         foreach (List<string> k in m_db.GetListListString("ProjectName,llimit,ulimit,unit,llimitLine,ulimitLine", strTableNameProject, strWhere))
         {
-          double nUp, nDown,nLow_line,nUp_line;
-          double.TryParse(k[2], out nUp);
-          double.TryParse(k[3], out nDown);
+          double nLow, nUp,nLow_line,nUp_line;
+          double.TryParse(k[2], out nLow);
+          double.TryParse(k[3], out nUp);
           string sUnit = k[4];
           double.TryParse(k[5], out nLow_line);
           double.TryParse(k[6], out nUp_line);
-          if (nUp >= 0 && nDown >= 0)
+          if (nLow >= 0 && nUp >= 0)
           {
-            upDowmLimit[k[1]] = new Plimit { Low = nUp, Up = nDown, sUnit = sUnit, Low_Line=nLow_line,Up_Line=nUp_line };
+            upDowmLimit[k[1]] = new Plimit { Low = nLow, Up = nUp, sUnit = sUnit, Low_Line=nLow_line,Up_Line=nUp_line };
           }
         }
         rec.obxs.Clear();///obx全部数据加入obxs
@@ -886,23 +886,23 @@ namespace VAnalysisMangement
             double nData;
             double.TryParse(recAllInfo.result, out nData);
             #region 单位转换
-            double mLateral = 1;//单位转换，给下图标位置使用
+            double mRatio = 1;//单位转换，给下图标位置使用
             if (bUnitFlag)
             {
               List<List<string>> tList = m_db.GetListListString("G2En", strTableNameProject, "ProjectName = '" + DBAccess.SQLEscape(strTName) + "'");
               if (tList.Count >= 1)
               {
-                double.TryParse(tList[0][1], out mLateral);
+                double.TryParse(tList[0][1], out mRatio);
               }
               if (intUint == 0)
               {
-                if (mLateral > 0)
+                if (mRatio > 0)
                 {
-                  mLateral = 1 / mLateral;
+                  mRatio = 1 / mRatio;
                 }
               }
             }
-            nData = nData * mLateral;
+            nData = nData * mRatio;
             #endregion
             if (nData == 0 && recAllInfo.tresult == "H")
             {
@@ -1660,8 +1660,8 @@ namespace VAnalysisMangement
             string deviceID = strSplited[1];
             string fileName = strSplited[2];
             byte[] byteTemp = StringToByteArray(BitConverter.ToString(e.Payload.TrimmedBuffer).Replace("-", ""));
-            byte[] SearchRarBytes = new byte[] { 0x37, 0x7A, 0xBC, 0xAF, 0x27, 0x1C };
-            int indexOf = IndexOf(byteTemp, SearchRarBytes);
+            byte[] Search7zBytes = new byte[] { 0x37, 0x7A, 0xBC, 0xAF, 0x27, 0x1C };
+            int indexOf = IndexOf(byteTemp, Search7zBytes);
             string target = DeviceDataPath + "\\" + deviceID + "\\" + fileName; //目标文件绝对路径名
             if (!IsUnderFolder(DeviceDataPath, target))
             {
@@ -1693,8 +1693,8 @@ namespace VAnalysisMangement
             string deviceID = strSplited[1];
             string updatefileName = strSplited[2];
             byte[] byteTemp = StringToByteArray(BitConverter.ToString(e.Payload.TrimmedBuffer).Replace("-", ""));
-            byte[] SearchRarBytes = new byte[] { 0x37, 0x7A, 0xBC, 0xAF, 0x27, 0x1C };
-            int indexOf = IndexOf(byteTemp, SearchRarBytes);
+            byte[] Search7zBytes = new byte[] { 0x37, 0x7A, 0xBC, 0xAF, 0x27, 0x1C };
+            int indexOf = IndexOf(byteTemp, Search7zBytes);
             string dtstr = string.Format("{0:yyyyMMddHHmmss}", DateTime.Now);
             string target = TempDataPath + "\\" + deviceID + "\\" + dtstr + "_" + updatefileName; //目标文件绝对路径名
             if (!IsUnderFolder(TempDataPath, target))
@@ -1852,8 +1852,8 @@ namespace VAnalysisMangement
           string deviceID = strMsg.Substring(index2 + 35, 6);
           string updatefileName = strMsg.Substring(index2 + 42, 21);
           byte[] byteTemp = StringToByteArray(BitConverter.ToString(e.Payload.TrimmedBuffer).Replace("-", ""));
-          byte[] SearchRarBytes = new byte[] { 0x37, 0x7A, 0xBC, 0xAF, 0x27, 0x1C };
-          int indexOf = IndexOf(byteTemp, SearchRarBytes);
+          byte[] Search7zBytes = new byte[] { 0x37, 0x7A, 0xBC, 0xAF, 0x27, 0x1C };
+          int indexOf = IndexOf(byteTemp, Search7zBytes);
           string dtstr = string.Format("{0:yyyyMMddHHmmss}", DateTime.Now);
           string target = TempDataPath + "\\" + deviceID + "\\" + dtstr + "_" + updatefileName; //目标文件绝对路径名
           if (!IsUnderFolder(TempDataPath, target))
@@ -1877,8 +1877,8 @@ namespace VAnalysisMangement
           string deviceID = strMsg.Substring(index3 + 45, 6);
           string fileName = strMsg.Substring(index3 + 52, 15);
           byte[] byteTemp = StringToByteArray(BitConverter.ToString(e.Payload.TrimmedBuffer).Replace("-", ""));
-          byte[] SearchRarBytes = new byte[] { 0x37, 0x7A, 0xBC, 0xAF, 0x27, 0x1C };
-          int indexOf = IndexOf(byteTemp, SearchRarBytes);
+          byte[] Search7zBytes = new byte[] { 0x37, 0x7A, 0xBC, 0xAF, 0x27, 0x1C };
+          int indexOf = IndexOf(byteTemp, Search7zBytes);
           string target = DeviceDataPath + "\\" + deviceID + "\\" + fileName; //目标文件绝对路径名
           if (!IsUnderFolder(DeviceDataPath, target))
           {

@@ -29,7 +29,7 @@ namespace VAnalysisMangement
 
                 // Quotes are doubled so a name such as O'Neil stays one literal. A null ItemType
                 // looks up ProjectName=''.
-                string ProjectId = "ProjectName='" + EscapeSql(ItemType) + "' order by ProjectName";
+                string Condition = "ProjectName='" + EscapeSql(ItemType) + "' order by ProjectName";
 
                 string TableName = "t_Project";
                 if (m_Language == 1)
@@ -41,7 +41,7 @@ namespace VAnalysisMangement
                     ChineseBlock.Visibility = System.Windows.Visibility.Hidden;
                 }
 
-                var tmpData = m_db.GetListListString("ProjectName,ChineseName,unit,G2En", TableName, ProjectId);
+                var tmpData = m_db.GetListListString("ProjectName,ChineseName,unit,G2En", TableName, Condition);
                 if (tmpData.Count > 0)
                 {
                     if (tmpData[0].Count > 0)
@@ -72,11 +72,11 @@ namespace VAnalysisMangement
         {
             try
             {
-                // The name and unit are trimmed. The clinical text and Chinese name are saved as
+                // The name and ratio are trimmed. The clinical text and Chinese name are saved as
                 // typed, so line breaks in the clinical text are kept.
                 string itemName = ItemBox.Text.ToString().Trim();
 
-                string UnitTest = RatioBox.Text.ToString().Trim();
+                string Ratio = RatioBox.Text.ToString().Trim();
 
                 string ClinicalShow = ClinicalBox.Text.ToString();
 
@@ -88,7 +88,7 @@ namespace VAnalysisMangement
                     TableName = "t_Project_En";
                 }
 
-                m_db.SaveProject_DZ(itemName, ClinicalShow, UnitTest, ChineseName, TableName);
+                m_db.SaveProject_DZ(itemName, ClinicalShow, Ratio, ChineseName, TableName);
 
                 this.DialogResult = true;
                 this.Close();

@@ -136,13 +136,13 @@ namespace VAnalysisMangement
                         }
                         Condition += ")";
                     }
-                    var json = m_db.FindRecord(startTime, endTime, Condition);
+                    var records = m_db.FindRecord(startTime, endTime, Condition);
 
                     // Results are handed to the subscriber, and the window closes only when at
                     // least one record matched.
-                    if (json.Count > 0)
+                    if (records.Count > 0)
                     {
-                        PassDataBetweenForm(json, null);
+                        PassDataBetweenForm(records, null);
                         Close();
                     }
                     else

@@ -582,8 +582,8 @@ namespace VAnalysisMangement
                 }
                 // The dialog gets the current species and item name. The grid is not reloaded
                 // afterwards.
-                ProjectAdd petType = new ProjectAdd(m_Language, (string)listboxSpecies.SelectedItem, refelve.mName);
-                petType.ShowDialog();
+                ProjectAdd projectAdd = new ProjectAdd(m_Language, (string)listboxSpecies.SelectedItem, refelve.mName);
+                projectAdd.ShowDialog();
             }
             catch (Exception ex)
             {

@@ -139,8 +139,8 @@ namespace VAnalysisMangement
 
         private void AgeTypeBtn_Click(object sender, RoutedEventArgs e)
         {
-            AgeTypeSet TimeWindow = new AgeTypeSet(m_Language);
-            TimeWindow.ShowDialog();
+            AgeTypeSet AgeTypeWindow = new AgeTypeSet(m_Language);
+            AgeTypeWindow.ShowDialog();
         }
     }
 }
