@@ -488,7 +488,6 @@ namespace VAnalysisMangement
                     int nNum = 0;
                     string strSql = "SELECT count(*) as Num FROM t_CheckResult where CheckDateTime = '" + SqlText(item.CheckDateTime) + "' and MachineId = '" + SqlText(item.MachineId) + "'";
                     SQLiteDataReader reader = SqlData.CreateInstance().ExecuteQuery(strSql);
-                    List<string> res = new List<string>();
                     if (reader.Read() && !reader.IsDBNull(0))
                     {
                         nNum = reader.GetInt32(0);
@@ -536,7 +535,6 @@ namespace VAnalysisMangement
                             int nNum1 = 0;
                             string strSql1 = "SELECT count(*) as Num FROM t_checkitems where Resultid = '" + SqlText(test.Resultid) + "' and MachineID = '" + SqlText(test.MachineID) + "' and TName='" + SqlText(test.tname) + "'";
                             SQLiteDataReader reader1 = SqlData.CreateInstance().ExecuteQuery(strSql1);
-                            List<string> res1 = new List<string>();
                             if (reader1.Read() && !reader1.IsDBNull(0))
                             {
                                 nNum1 = reader1.GetInt32(0);
@@ -1713,7 +1711,6 @@ namespace VAnalysisMangement
             {
                 string strSql = "SELECT count(*) as Num FROM t_CheckResult where CheckDateTime = '" + SqlText(item.CheckDateTime) + "' and MachineId = '" + SqlText(item.MachineId) + "'";
                 SQLiteDataReader rdm = SqlData.CreateInstance().ExecuteQuery(strSql);
-                List<string> res = new List<string>();
                 if (rdm.Read() && !rdm.IsDBNull(0))
                 {
                     num = rdm.GetInt32(0);
@@ -1747,7 +1744,6 @@ namespace VAnalysisMangement
             {
                 string strSql = "SELECT Passpwd FROM " + tableName + " Where UserName = '" + MySqlEscape(Element) + "'";
                 SQLiteDataReader rdm = SqlData.CreateInstance().ExecuteQuery(strSql);
-                List<string> res = new List<string>();
                 if (rdm.Read())
                 {
                     return rdm.GetString(0);
@@ -1770,7 +1766,6 @@ namespace VAnalysisMangement
             {
                 string strSql = "SELECT Passpwd FROM " + tableName + " Where UserName = '" + MySqlEscape(strUserName) + "'";
                 SQLiteDataReader rdm = SqlData.CreateInstance().ExecuteQuery(strSql);
-                List<string> res = new List<string>();
                 if (rdm.Read())
                 {
                     string str = rdm.GetString(0);
@@ -1810,7 +1805,6 @@ namespace VAnalysisMangement
             {
                 string strSql = "SELECT Passpwd FROM " + tableName + " Where UserName = '" + MySqlEscape(Element) + "'";
                 SQLiteDataReader rdm = SqlData.CreateInstance().ExecuteQuery(strSql);
-                List<string> res = new List<string>();
                 if (rdm.Read())
                 {
                     return rdm.GetString(0);
@@ -1837,7 +1831,6 @@ namespace VAnalysisMangement
                 string strSql = "SELECT count(*) as Num FROM " + tableName + " where ProjectName = '" + projectName + "' and species = '" +
                                 PetType + "' and  sex = '" + strSex + "' and AgeType = '" + AgeType + "' and UnitType = '" + UnitType + "'";
                 SQLiteDataReader rdm = SqlData.CreateInstance().ExecuteQuery(strSql);
-                List<string> res = new List<string>();
                 if (rdm.Read())
                 {
                     nteam = rdm.GetInt32(0);
@@ -1872,7 +1865,6 @@ namespace VAnalysisMangement
                     if (rdm.Read())
                     {
                         int nIndex = 1;
-                        List<string> ret1 = new List<string>();
                         ret.Add(nIndex.ToString());
                         for (int i = 0; i < rdm.FieldCount; i++)
                         {
@@ -1899,7 +1891,6 @@ namespace VAnalysisMangement
                         if (rdm.Read())
                         {
                             int nIndex = 1;
-                            List<string> ret1 = new List<string>();
                             ret.Add(nIndex.ToString());
                             for (int i = 0; i < rdm.FieldCount; i++)
                             {
@@ -1925,7 +1916,6 @@ namespace VAnalysisMangement
                             if (rdm.Read())
                             {
                                 int nIndex = 1;
-                                List<string> ret1 = new List<string>();
                                 ret.Add(nIndex.ToString());
                                 for (int i = 0; i < rdm.FieldCount; i++)
                                 {
@@ -1951,7 +1941,6 @@ namespace VAnalysisMangement
                                 if (rdm.Read())
                                 {
                                     int nIndex = 1;
-                                    List<string> ret1 = new List<string>();
                                     ret.Add(nIndex.ToString());
                                     for (int i = 0; i < rdm.FieldCount; i++)
                                     {

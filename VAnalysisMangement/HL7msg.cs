@@ -275,8 +275,6 @@ namespace VAnalysisMangement
             PIDInfo hlpid = new PIDInfo();
             try
             {
-                IniFile ini = new IniFile(null);
-
                 GetElement(ref pack); //field 1
                 GetElement(ref pack); //field 2
                 hlpid.id = GetElement(ref pack); //field 3
@@ -441,9 +439,6 @@ namespace VAnalysisMangement
                 hlobx.result = GetElement(ref pack); //field5
                 hlobx.unit = GetElement(ref pack); //field6
                 hlobx.srllimit = GetElement(ref pack); //field7
-
-                double dr = 0.0;
-                double.TryParse(hlobx.result, out dr);
 
                 hlobx.tresult = GetElement(ref pack); //field8
                 GetElement(ref pack);

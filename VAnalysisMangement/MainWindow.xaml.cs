@@ -1899,9 +1899,8 @@ namespace VAnalysisMangement
       }
       catch (Exception exp)
       {
-        string strShowMsg = "WinMain.DoHandMsgWork() Exception：";
         Logger.WriteError("strMsg is:\n" + strMsg);
-        Logger.WriteError(strShowMsg, exp);
+        Logger.WriteError("WinMain.DoHandMsgWork() Exception：", exp);
       }
     }
 
