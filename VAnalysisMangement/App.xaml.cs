@@ -105,15 +105,15 @@ namespace VAnalysisMangement
             Message += "Catch unhandled exceptions: ";
             // ExceptionObject need not derive from Exception. Non-Exception objects are appended
             // through their ToString. For an Exception, only its Message is logged.
-            if (e.ExceptionObject is Exception)
+            if (e.ExceptionObject is Exception exception)
             {
-                Message += ((Exception)e.ExceptionObject).Message;
+                Message += exception.Message;
             }
             else
             {
                 Message += e.ExceptionObject;
             }
-            Logger.WriteError(Message.ToString(), null);//记录日志
+            Logger.WriteError(Message, null);//记录日志
         }
         /// <summary>
         /// 处理异步线程捕获到的全局异常

@@ -92,9 +92,9 @@ namespace VAnalysisMangement
                 // After SaveInfo the stored values match the text boxes and both flags are
                 // cleared. The Window_Closing check triggered by Close then finds nothing unsaved
                 // and does not ask again.
-                if (m_HospitalSettingInfo.HospitalName == hospitalname.Text.ToString()
-                  && m_HospitalSettingInfo.HospitalAddress == hospitalAddress.Text.ToString()
-                  && m_HospitalSettingInfo.HospitalTelephone == hospitalTelephone.Text.ToString()
+                if (m_HospitalSettingInfo.HospitalName == hospitalname.Text
+                  && m_HospitalSettingInfo.HospitalAddress == hospitalAddress.Text
+                  && m_HospitalSettingInfo.HospitalTelephone == hospitalTelephone.Text
                   &&  m_bDeleteLogTag==false
                   && m_bSaveLogoTag==false)
                 {
@@ -224,9 +224,9 @@ namespace VAnalysisMangement
 
         private void SaveInfo()
         {
-            m_HospitalSettingInfo.HospitalName = hospitalname.Text.ToString();
-            m_HospitalSettingInfo.HospitalAddress = hospitalAddress.Text.ToString();
-            m_HospitalSettingInfo.HospitalTelephone = hospitalTelephone.Text.ToString();
+            m_HospitalSettingInfo.HospitalName = hospitalname.Text;
+            m_HospitalSettingInfo.HospitalAddress = hospitalAddress.Text;
+            m_HospitalSettingInfo.HospitalTelephone = hospitalTelephone.Text;
             // Order: database first, then the main window's copy, then its display is cleared;
             // logo files follow. An exception in any step leaves the later steps undone and the
             // flags still set.
@@ -271,9 +271,9 @@ namespace VAnalysisMangement
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            if (m_HospitalSettingInfo.HospitalName == hospitalname.Text.ToString()
-                && m_HospitalSettingInfo.HospitalAddress == hospitalAddress.Text.ToString()
-                && m_HospitalSettingInfo.HospitalTelephone == hospitalTelephone.Text.ToString()
+            if (m_HospitalSettingInfo.HospitalName == hospitalname.Text
+                && m_HospitalSettingInfo.HospitalAddress == hospitalAddress.Text
+                && m_HospitalSettingInfo.HospitalTelephone == hospitalTelephone.Text
                 && m_bDeleteLogTag == false
                 && m_bSaveLogoTag == false)
             {

@@ -3022,7 +3022,7 @@ namespace VAnalysisMangement
           if (AgeUint.SelectedIndex == 0)
           {
             selected_ci.AgeUnit = (string)this.TryFindResource("DicYear");
-            AgeTextBox.Text = ((int)(selected_ci.AgeDays / 360)).ToString("f0");
+            AgeTextBox.Text = (selected_ci.AgeDays / 360).ToString("f0");
           }
           else if (AgeUint.SelectedIndex == 1)
           {
@@ -3032,7 +3032,7 @@ namespace VAnalysisMangement
           else if(AgeUint.SelectedIndex == 2)
           {
             selected_ci.AgeUnit = (string)this.TryFindResource("DicDay");
-            AgeTextBox.Text = ((int)(selected_ci.AgeDays)).ToString("f0");
+            AgeTextBox.Text = selected_ci.AgeDays.ToString("f0");
           }
         }
       }

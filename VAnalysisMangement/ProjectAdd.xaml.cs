@@ -74,13 +74,13 @@ namespace VAnalysisMangement
             {
                 // The name and ratio are trimmed. The clinical text and Chinese name are saved as
                 // typed, so line breaks in the clinical text are kept.
-                string itemName = ItemBox.Text.ToString().Trim();
+                string itemName = ItemBox.Text.Trim();
 
-                string Ratio = RatioBox.Text.ToString().Trim();
+                string Ratio = RatioBox.Text.Trim();
 
-                string ClinicalShow = ClinicalBox.Text.ToString();
+                string ClinicalShow = ClinicalBox.Text;
 
-                string ChineseName = ChineseBox.Text.ToString();
+                string ChineseName = ChineseBox.Text;
 
                 string TableName = "t_Project";
                 if (m_Language == 1)

@@ -24,7 +24,7 @@ namespace VAnalysisMangement
         /// With a single element Path.Combine returns "Database", so both files live in a folder
         /// relative to the current working directory.
         /// </summary>
-        public static readonly string DbPath = Path.Combine(new string[] { "Database" });
+        public static readonly string DbPath = Path.Combine("Database");
 
         /// <summary>
         /// Static initializers run in textual order, so LocalDbName, TempDbName and DbPath must

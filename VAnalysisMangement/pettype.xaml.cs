@@ -42,9 +42,9 @@ namespace VAnalysisMangement
             {
                 // Blank or whitespace-only text skips the database but still closes the window
                 // with DialogResult true. The trimmed text is passed as both arguments.
-                if (!string.IsNullOrEmpty(PetTypeBox.Text.ToString().Trim()))
+                if (!string.IsNullOrEmpty(PetTypeBox.Text.Trim()))
                 {
-                    m_db.AddSpecial_DZ(PetTypeBox.Text.ToString().Trim(), PetTypeBox.Text.ToString().Trim());
+                    m_db.AddSpecial_DZ(PetTypeBox.Text.Trim(), PetTypeBox.Text.Trim());
                 }
                 // Setting DialogResult throws if the window was not opened with ShowDialog. The
                 // catch then only logs it and the window stays open.
@@ -68,9 +68,9 @@ namespace VAnalysisMangement
             {
                 // The rules are the same as for Add: blank input closes the window without
                 // touching the database.
-                if (!string.IsNullOrEmpty(PetTypeBox.Text.ToString().Trim()))
+                if (!string.IsNullOrEmpty(PetTypeBox.Text.Trim()))
                 {
-                    m_db.DelSpecial_DZ(PetTypeBox.Text.ToString().Trim(), PetTypeBox.Text.ToString().Trim());
+                    m_db.DelSpecial_DZ(PetTypeBox.Text.Trim(), PetTypeBox.Text.Trim());
                 }
                 DialogResult = true;
                 Close();
