@@ -427,7 +427,7 @@ namespace VAnalysisMangement
                     }
                     if (helper.CheckMainExeVersion() == 9)
                     {
-                        if (m_nUpdateType == 2)
+                        if (m_nUpdateType == (int)UpdateType.Update_UpdateExe)
                         {
                             m_nUpdateType = (int)UpdateType.Update_UpdateExe_Mainexe;
                         }

@@ -80,13 +80,13 @@ namespace VAnalysisMangement
 
                 User myUser = new User();
                 int nExist = _userDal.IsUserExist(UserName, ref myUser);
-                if (nExist == 0)
+                if (nExist == (int)RetCode.RET_BD_DISCONNECTED)
                 {
                     String strCon = (String)Application.Current.FindResource("DBDisconnected");
                     UMessageBox.Show((String)Application.Current.FindResource("Tip"), strCon, MessageBoxButton.OK);
                     return;
                 }
-                if (nExist == 2)
+                if (nExist == (int)RetCode.RET_USER_NOTEXIST)
                 {
                     string strErr = (string)System.Windows.Application.Current.FindResource("UserNOTExist");
                     UMessageBox.Show((string)System.Windows.Application.Current.FindResource("Tip"), strErr,
