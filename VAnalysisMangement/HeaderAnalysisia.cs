@@ -83,14 +83,5 @@ namespace VAnalysisMangement
             this.pid = new PIDInfo();
             this.obr = new OBRInfo();
         }
-        /// <summary>
-        /// Only code in this assembly can assign this property, and it stays null until that
-        /// happens.
-        /// </summary>
-        public object ItemContainerGenerator
-        {
-            get;
-            internal set;
-        }
     }
 }
