@@ -29,8 +29,8 @@ namespace VAnalysisMangement
         /// Uploads are first copied into logoPath under their own file name with a "tmp_" prefix.
         /// On save they are copied over logoFile and removed.
         /// </summary>
-        private readonly string logoPath = "C:" + "\\ProgramData\\Animal_CDMS\\Logo";
-        private readonly string logoFile = "C:" + "\\ProgramData\\Animal_CDMS\\Logo\\logo.png";
+        private readonly string logoPath = @"C:\ProgramData\Animal_CDMS\Logo";
+        private readonly string logoFile = @"C:\ProgramData\Animal_CDMS\Logo\logo.png";
 
         /// <summary>
         /// Copied upload inside logoPath; empty until an upload succeeds.

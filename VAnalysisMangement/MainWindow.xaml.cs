@@ -454,7 +454,7 @@ namespace VAnalysisMangement
           String devSetDiff = m_db.GetSysInfo(9, 0, Language).FirstOrDefault();
           DateTime WorkTime = DateTime.Parse(Setdatastring(r.obr.chktime));
           TimeSpan ts = TimeSpan.FromMinutes(int.Parse(devSetDiff));
-          DateTime CollectionTime = WorkTime.Subtract(ts); ;
+          DateTime CollectionTime = WorkTime.Subtract(ts);
           CaseInfo.SpecimenReceivedTime = Setdatastring(CollectionTime.ToString("yyyyMMddHHmmss"));
           CaseInfo.machineid = r.msh.machineid;
           CaseInfo.sex = r.pid.sex;
@@ -2954,7 +2954,7 @@ namespace VAnalysisMangement
             ci.swatchtype = ci.swatchtype.Trim();
             ci.obxs = tempObxs2;
             FlowDocument doc = PrintPreviewWindow.LoadDocumentAndRender(ci, new OrderDocumentRenderer(), PrintPreviewWindow.PrtResultShowType, 
-                PrintPreviewWindow.m_PrtLanguage = Language);
+                PrintPreviewWindow.m_PrtLanguage);
             this.Dispatcher.BeginInvoke(new DoPrintMethod(DoPrint), System.Windows.Threading.DispatcherPriority.ApplicationIdle,
               pdlg, ((IDocumentPaginatorSource)doc).DocumentPaginator);
             m_timerToEnableButton = new System.Threading.Timer(TestTimerCallback, null, 3000, System.Threading.Timeout.Infinite);
